@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Stores handlers as target objects plus method names, so the list can be serialized and the
+/// delegates rebuilt by name when Invoke first runs.
+/// </summary>
+[Serializable]
+public class SerializedUnityAction
+{
+	private Action<string, GameObject> action;
+
+	[SerializeField]
+	[HideInInspector]
+	private string name;
+
+	[SerializeField]
+	[HideInInspector]
+	public GameObject source;
+
+	[SerializeField]
+	private List<Entry> entries = new List<Entry>();
+
+	public SerializedUnityAction()
+	{
+	}
+
+	public SerializedUnityAction(Action<string, GameObject> handler)
+	{
+		// A null handler is ignored, which leaves the list empty.
+		this.Add(handler);
+	}
+
+	public Object[] Targets
+	{
+		get
+		{
+			return Enumerable.ToArray(Enumerable.Select(this.entries, (Entry e) => e.target));
+		}
+	}
+
+	/// <summary>
+	/// Does nothing when no delegate could be built, for example when the list is empty.
+	/// </summary>
+	public void Invoke()
+	{
+		Action<string, GameObject> action = this.Get();
+		if (action != null)
+		{
+			action(this.name, this.source);
+		}
+	}
+
+	private bool IsValidHandler(Action<string, GameObject> handler)
+	{
+		return handler != null;
+	}
+
+	public void SetNameAndSource(string name, GameObject source)
+	{
+		this.name = name;
+		this.source = source;
+	}
+
+	public void Add(Action<string, GameObject> handler)
+	{
+		if (!this.IsValidHandler(handler))
+		{
+			return;
+		}
+		// Handlers on the same target share one entry and add method names to it.
+		Object target = handler.Target as Object;
+		if (!Enumerable.Contains(this.Targets, target))
+		{
+			this.entries.Add(new Entry(target, handler.Method.Name));
+		}
+		else
+		{
+			Entry entry = Enumerable.First(this.entries, (Entry e) => e.target == target);
+			entry.methodsNames.Add(handler.Method.Name);
+		}
+	}
+
+	public bool Contains(Action<string, GameObject> handler)
+	{
+		if (!this.IsValidHandler(handler))
+		{
+			return false;
+		}
+		Object target = handler.Target as Object;
+		if (!Enumerable.Contains(this.Targets, target))
+		{
+			return false;
+		}
+		foreach (Entry current in this.entries)
+		{
+			if (current.target == target && current.methodsNames.Contains(handler.Method.Name))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public void Remove(Action<string, GameObject> handler)
+	{
+		if (!this.IsValidHandler(handler))
+		{
+			return;
+		}
+		Object target = handler.Target as Object;
+		// Targets is a projection of entries in the same order, so this index also indexes
+		// entries.
+		int num = Enumerable.ToList(this.Targets).IndexOf(target);
+		if (num == -1)
+		{
+			return;
+		}
+		this.entries[num].methodsNames.Remove(handler.Method.Name);
+		// An entry is dropped once its last method name is removed.
+		if (this.entries[num].methodsNames.Count == 0)
+		{
+			this.entries.RemoveAt(num);
+		}
+	}
+
+	private Action<string, GameObject> Get()
+	{
+		// The combined delegate is built once and then cached, so later Add or Remove calls do not
+		// change what Invoke calls.
+		if (this.action == null)
+		{
+			foreach (Entry current in this.entries)
+			{
+				Object @object = current.target;
+				if (@object == null)
+				{
+					continue;
+				}
+				GameObject gameObject = @object as GameObject;
+				if (gameObject != null)
+				{
+					// A GameObject target is bound through its SerializedUnityActionReactor
+					// component, so the stored method names must exist on that component.
+					@object = gameObject.GetComponent<SerializedUnityActionReactor>();
+				}
+				foreach (string current2 in current.methodsNames)
+				{
+					this.action += (Delegate.CreateDelegate(typeof(Action<string, GameObject>), @object, current2) as Action<string, GameObject>);
+				}
+			}
+		}
+		return this.action;
+	}
+
+	[Serializable]
+	private class Entry
+	{
+		public Object target;
+
+		public List<string> methodsNames = new List<string>();
+
+		public Entry()
+		{
+		}
+
+		public Entry(Object target, string methodName)
+		{
+			this.target = target;
+			this.methodsNames.Add(methodName);
+		}
+	}
+}
