@@ -1229,7 +1229,7 @@ public class HH_Bed : HH_ComboInteractiveObject
 				switch (achievement.ID) 
 				{
 				case HH_AchievementsController.AchievementIDs.FiftyItemsBrought: 
-					if ((order.orderType == HH_Order.OrderType.Item)&&(item.itemType == HH_Item.ItemTypes.Static))
+					if ((order.orderType == HH_Order.OrderType.Item)&&(item.itemType == HH_Item.ItemType.UniversalItem))
 					{
 						achievement.Progress++;
 					}

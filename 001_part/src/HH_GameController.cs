@@ -1282,7 +1282,7 @@ public class HH_GameController : MonoBehaviour
         // effect.
         yield return null;
         HH_UIController.Instance.CurrentState = HH_UIScreenState.AccountsPopUp;
-        HH_ProfileController.Instance.OnProfileScreenButton();
+        HH_ProfileController.Instance.OnProfileScreenButton(null);
         HH_UIController.Instance.ShowWaitedMessage();
     }
 

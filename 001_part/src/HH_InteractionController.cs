@@ -683,7 +683,7 @@ public class HH_InteractionController : MonoBehaviour {
                 HH_Bed bed = (HH_Bed)beds;
                 foreach (HH_Order order in bed.currentOrders)
                 {
-                    if (order.orderType == HH_OrderType.Item)
+                    if (order.orderType == HH_Order.OrderType.Item)
                     {
                         // Only item orders are collected; other order types on beds are left out.
                         orderInfos.Add(new HH_OrderInfo(order.orderID, order.OrderAge));

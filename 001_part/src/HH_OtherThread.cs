@@ -44,7 +44,7 @@ public class HH_OtherThread
     private void Main()
     {
         // The loop has no exit of its own; only Release ends it.
-        while (true)
+        while (myThread != null)
         {
             Action currrentAction = null;
 
@@ -91,7 +91,7 @@ public class HH_OtherThread
 
         if (myThread != null)
         {
-            myThread.Abort();
+            myThread = null;
         }
 
     }

@@ -1,0 +1,8 @@
+public enum GameState {
+    Null,
+    Menu,
+    Game,
+    Tutorial,
+    Pause,
+    LevelAnimation
+}

@@ -1,0 +1,2 @@
+public class HH_Entity : HH_InteractiveObjectBase {
+}

@@ -1,0 +1,4 @@
+public enum HH_InAppsProductType
+{
+	hc_buy_collectors
+}

@@ -1,0 +1,4 @@
+public enum HH_InteractionType {
+    SingleClick,
+    Dragging
+}

@@ -1,0 +1,6 @@
+public enum PatientPosition {
+    Stand,
+    Sit,
+    Lay,
+    Couch
+}

@@ -1,0 +1,9 @@
+namespace adsystem {
+
+/// <summary>
+/// Keys of module parameters; no key is named on the C# side.
+/// </summary>
+public enum EKey {
+}
+
+}

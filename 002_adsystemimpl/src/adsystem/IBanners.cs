@@ -1,0 +1,6 @@
+namespace adsystem {
+
+public interface IBanners {
+}
+
+}
