@@ -2,10 +2,10 @@ using System;
 using System.Xml.Serialization;
 
 /// <summary>
-/// One patient of a level file: &lt;Patient Time="20" Type="0" Disease="au_cold" Orders="item:pills sr:xray"/&gt;.
-/// Time is in tenths of a second from the level start, Type indexes
-/// HH_PatientController.patientPrefabs, and each Orders entry is one order of the bed, its parts
-/// joined by commas.
+/// One patient of a level file: &lt;Patient Time="20" Type="0" Disease="au_cold"&gt; with its bed orders
+/// in &lt;Orders&gt;&lt;Order&gt;item:pills&lt;/Order&gt;&lt;/Orders&gt;. Time is in tenths of a second from the level
+/// start, Type indexes HH_PatientController.patientPrefabs, and an order's parts ("item:id",
+/// "sr:id", "analysis") are joined by commas.
 /// </summary>
 [Serializable]
 [XmlType("Patient")]
@@ -17,6 +17,6 @@ public class HH_PatientOrder
 	public int Type;
 	[XmlAttribute]
 	public string Disease;
-	[XmlAttribute]
+	[XmlArrayItem("Order")]
 	public string[] Orders = new string[0];
 }

@@ -549,7 +549,7 @@ public class HH_UIUpgrade : MonoBehaviour
 
 		UpdateButtons();
 		HH_AudioController.Play("buy_upgrade");
-		GameObject particle = HH_Particles.Spawn("Particle_Upgrade", transform, true);
+		GameObject particle = HF_Particles.Spawn("Particle_Upgrade", transform, true);
 		if(particle)
 			particle.transform.position -= new Vector3(0, 0, -1);
 
