@@ -11,9 +11,12 @@ namespace UnityEngine
 		Loop = 2
 	}
 
+	// A clip is its length and wrap mode; scene builders make them with EngineDriver.Clip, as the
+	// imported animation assets would give them.
 	public sealed class AnimationClip : Object
 	{
-		public float length { get { return 1f; } }
+		public float length { get; internal set; } = 1f;
+		public WrapMode wrapMode { get; set; }
 	}
 
 	// A state plays until its clip's length has passed, unless it loops.
@@ -22,7 +25,13 @@ namespace UnityEngine
 		internal bool playing;
 		internal float time;
 
-		public AnimationClip clip { get; } = new AnimationClip();
+		public AnimationState(AnimationClip clip)
+		{
+			this.clip = clip;
+			wrapMode = clip.wrapMode;
+		}
+
+		public AnimationClip clip { get; }
 		public float speed { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
 		public float normalizedTime { get { return time / clip.length; } }
@@ -34,6 +43,9 @@ namespace UnityEngine
 	{
 		[NonSerialized] readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		[NonSerialized] readonly Queue<string> queued = new Queue<string>();
+		readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+
+		public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
 
 		public AnimationState this[string name]
 		{
@@ -41,7 +53,10 @@ namespace UnityEngine
 			{
 				AnimationState state;
 				if (!states.TryGetValue(name, out state))
-					states[name] = state = new AnimationState();
+				{
+					AnimationClip clip;
+					states[name] = state = new AnimationState(clips.TryGetValue(name, out clip) ? clip : new AnimationClip());
+				}
 				return state;
 			}
 		}

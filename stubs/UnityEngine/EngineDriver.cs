@@ -89,6 +89,12 @@ namespace UnityEngine
 			Resources.Register(resourcesPath, asset);
 		}
 
+		/// <summary>An animation clip as an imported asset gives it, for Animation.AddClip.</summary>
+		public static AnimationClip Clip(float length, WrapMode wrapMode)
+		{
+			return new AnimationClip { length = length, wrapMode = wrapMode };
+		}
+
 		public static void Step(int frames = 1)
 		{
 			for (int i = 0; i < frames; i++)
