@@ -113,6 +113,7 @@ public class HH_UIController : MonoBehaviour
 				CurrentState = HH_UIScreenState.LanguagesPopUp;
 
 			IsWaitingLanguageScreen = false;
+			PlayerPrefs.SetInt("FirstRun", 0);
 		}
 	}
 

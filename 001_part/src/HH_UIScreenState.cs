@@ -29,5 +29,7 @@ public enum HH_UIScreenState
 	OfferExtrasPopUp,
 	ExtrasPopUp,
 	PreportraitBuyPackOffer,
-	PumpkinBuyPackOffer
+	PumpkinBuyPackOffer,
+	CreateProfilePopUp,
+	DeleteProfilePopUp
 }

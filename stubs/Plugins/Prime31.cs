@@ -37,7 +37,7 @@ namespace Prime31
 
 		public static void purchaseConsumableProduct(string productId, Action<bool, string> completionHandler)
 		{
-			GoogleIABManager.Post(() => completionHandler(false, "Unable to buy item (response: 4:Item Unavailable)"));
+			GoogleIABManager.Post(() => { Debug.Log("Google Play: Item Unavailable"); completionHandler(false, "Unable to buy item (response: 4:Item Unavailable)"); });
 		}
 
 		public static void subscribeToConsumptions(Action<bool, string> handler)

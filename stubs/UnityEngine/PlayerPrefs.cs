@@ -22,6 +22,8 @@ namespace UnityEngine
 			return Read().TryGetValue(key, out value) ? value : defaultValue;
 		}
 
+		public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
+
 		public static void SetString(string key, string value)
 		{
 			Dictionary<string, string> prefs = Read();
