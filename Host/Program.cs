@@ -24,6 +24,9 @@ public static class Program
 			if (!Run(line))
 				break;
 		}
+		// Frames here take no real time, while the game saves on a worker thread that looks for work
+		// every 100 ms: give it the time a player's last frames would have given it.
+		System.Threading.Thread.Sleep(500);
 		Console.Out.Flush();
 		// The engine's player ends the process when it quits, whatever threads the game left running.
 		Environment.Exit(0);

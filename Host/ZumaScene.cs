@@ -14,6 +14,7 @@ public static class ZumaScene
 	{
 		GameObject root = Scenes.Object("Zuma");
 		root.tag = "Zuma";
+		// Sees what the main camera sees, so a tap lands on the same world point through either.
 		Camera cam = Scenes.Object("ZumaCamera", root.transform, typeof(Camera)).GetComponent<Camera>();
 		cam.transform.position = Camera.main.transform.position;
 		cam.orthographicSize = Camera.main.orthographicSize;
