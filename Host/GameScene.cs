@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -47,9 +46,9 @@ public static class GameScene
 		GameObject root = Scenes.Object("HH_UIController", null, typeof(HH_UIController));
 		HH_UIController ui = root.GetComponent<HH_UIController>();
 		Transform t = root.transform;
-		Set(ui, "_currentState", HH_UIScreenState.MainMenu);
-		Set(ui, "MainMenuOnlyObjects", new GameObject[0]);
-		Set(ui, "screensToPreload", new HH_UIScreenState[0]);
+		Scenes.Set(ui, "_currentState", HH_UIScreenState.MainMenu);
+		Scenes.Set(ui, "MainMenuOnlyObjects", new GameObject[0]);
+		Scenes.Set(ui, "screensToPreload", new HH_UIScreenState[0]);
 
 		GameObject menu = Window("MainMenu", t, true);
 		Scenes.Object("background", menu.transform, typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(20, 20, 1);
@@ -64,17 +63,16 @@ public static class GameScene
 		GameObject languages = Window("LanguagesPopUp", t);
 		Navigator(languages, Back("btn_en", languages.transform), null);
 
-		GameObject info = Window("InfoPopUp", t, false, typeof(HH_UIInfoPopUp));
-		info.GetComponent<HH_UIInfoPopUp>().text = Label("text", info.transform);
-		tk2dButton ok = Button("btn_info_ok", info.transform, -60);
-		Set(info.GetComponent<HH_UIInfoPopUp>(), "confirmButton", ok);
-		Navigator(info, ok, ok);
+		PopUp("InfoPopUp", t, "btn_info_ok", null);
+		// The offers shown on the map after a location's last level: buy the next pack, or not.
+		PopUp("OfferCongratulationsAPopUp", t, "btn_offer_a_buy", "btn_offer_a_no");
+		PopUp("OfferCongratulationsBPopUp", t, "btn_offer_b_buy", "btn_offer_b_no");
 
 		GameObject download = Window("DownloadDLCPopUp", t, false, typeof(HH_UIDownloadDlcPopUp));
 		HH_UIDownloadDlcPopUp popup = download.GetComponent<HH_UIDownloadDlcPopUp>();
-		Set(popup, "progressBar", Scenes.Object("progress", download.transform, typeof(tk2dClippedSprite)).GetComponent<tk2dClippedSprite>());
-		Set(popup, "counter", Label("counter", download.transform));
-		Set(popup, "stopButton", Button("btn_stop", download.transform, -60));
+		Scenes.Set(popup, "progressBar", Scenes.Object("progress", download.transform, typeof(tk2dClippedSprite)).GetComponent<tk2dClippedSprite>());
+		Scenes.Set(popup, "counter", Label("counter", download.transform));
+		Scenes.Set(popup, "stopButton", Button("btn_stop", download.transform, -60));
 
 		Hud(ui, t);
 		LevelEnd(ui, t);
@@ -142,20 +140,20 @@ public static class GameScene
 			delete[i] = Button("btn_delete_" + i, accounts.transform, -60);
 		}
 		Navigator(accounts, Back("btn_accounts_back", accounts.transform), null);
-		Set(profiles, "profileButtons", select);
-		Set(profiles, "profileDeleteButtons", delete);
-		Set(profiles, "profileScreenButton", ui.Find("MainMenu/btn_profile").GetComponent<tk2dButton>());
-		Set(profiles, "stateAfterSelect", HH_UIScreenState.MainMenu);
-		Set(profiles, "createState", HH_UIScreenState.CreateProfilePopUp);
-		Set(profiles, "deleteState", HH_UIScreenState.DeleteProfilePopUp);
+		Scenes.Set(profiles, "profileButtons", select);
+		Scenes.Set(profiles, "profileDeleteButtons", delete);
+		Scenes.Set(profiles, "profileScreenButton", ui.Find("MainMenu/btn_profile").GetComponent<tk2dButton>());
+		Scenes.Set(profiles, "stateAfterSelect", HH_UIScreenState.MainMenu);
+		Scenes.Set(profiles, "createState", HH_UIScreenState.CreateProfilePopUp);
+		Scenes.Set(profiles, "deleteState", HH_UIScreenState.DeleteProfilePopUp);
 
 		GameObject create = Window("CreateProfilePopUp", ui);
 		tk2dUITextInput input = Collider(Scenes.Object("name_input", create.transform, typeof(tk2dUITextInput)), Square(), -60).GetComponent<tk2dUITextInput>();
 		HH_UIToggleRadioButton easy = Button("easy_mode", create.transform, -60, typeof(HH_UIToggleRadioButton)).GetComponent<HH_UIToggleRadioButton>();
 		easy.onMark = Scenes.Object("on", easy.transform);
 		tk2dButton button = Button("btn_create", create.transform, -60, typeof(HH_ProfileCreateButton));
-		Set(button.GetComponent<HH_ProfileCreateButton>(), "easyModeToggle", easy);
-		Set(button.GetComponent<HH_ProfileCreateButton>(), "nameInput", input);
+		Scenes.Set(button.GetComponent<HH_ProfileCreateButton>(), "easyModeToggle", easy);
+		Scenes.Set(button.GetComponent<HH_ProfileCreateButton>(), "nameInput", input);
 		Navigator(create, Back("btn_create_back", create.transform), button);
 
 		GameObject confirm = Window("DeleteProfilePopUp", ui);
@@ -170,12 +168,18 @@ public static class GameScene
 		Button("btn_pause", hud.transform, -20);
 		Label("Time", hud.transform, typeof(HH_UILabel));
 		ui.PatientsLeftTextMesh = Label("PatientsLeft", hud.transform);
-		Set(ui, "ObtainedOnLevelCounter", Label("Obtained", hud.transform, typeof(HH_UILabel)).GetComponent<HH_UILabel>());
-		Set(ui, "TargetProgressBar", Scenes.Object("TargetProgressBar", hud.transform, typeof(tk2dUIProgressBar)).GetComponent<tk2dUIProgressBar>());
+		Scenes.Set(ui, "ObtainedOnLevelCounter", Label("Obtained", hud.transform, typeof(HH_UILabel)).GetComponent<HH_UILabel>());
+		Scenes.Set(ui, "TargetProgressBar", Scenes.Object("TargetProgressBar", hud.transform, typeof(tk2dUIProgressBar)).GetComponent<tk2dUIProgressBar>());
 		GameObject star = Scenes.Object("StarTarget", hud.transform);
 		Scenes.Object("star", star.transform);
-		Set(ui, "StarTarget", star);
-		Set(ui, "targetReach", State("TargetReached", hud.transform));
+		Scenes.Set(ui, "StarTarget", star);
+		Scenes.Set(ui, "targetReach", State("TargetReached", hud.transform));
+		// The upgrade screen's play button sends its message to the game controller, as the scene's
+		// button settings do.
+		GameObject upgrades = Window("UpgradeScreen", t);
+		tk2dButton play = Button("btn_upgrades_play", upgrades.transform, -20);
+		play.ButtonPressedEvent += source => HH_GameController.Instance.StartCoroutine("CloseUpgrades", null);
+		Navigator(upgrades, null, play);
 	}
 
 	static void LevelEnd(HH_UIController ui, Transform t)
@@ -183,15 +187,15 @@ public static class GameScene
 		GameObject end = Window("LevelEnd", t, false, typeof(HH_UILevelEnd));
 		HH_UILevelEnd results = end.GetComponent<HH_UILevelEnd>();
 		foreach (string name in new[] { "LevelNumber", "CuredPatients", "LostPatients", "Obtained", "CurrBalance" })
-			Set(ui, name, Label(name, end.transform, typeof(HH_UILabel)).GetComponent<HH_UILabel>());
+			Scenes.Set(ui, name, Label(name, end.transform, typeof(HH_UILabel)).GetComponent<HH_UILabel>());
 		results.counter = ui.transform.Find("LevelEnd/Obtained").gameObject.AddComponent<HH_AnimatedCounter>();
 		results.balance = ui.transform.Find("LevelEnd/CurrBalance").gameObject.AddComponent<HH_AnimatedCounter>();
 		foreach (string name in new[] { "VeryHappy", "Happy", "Unhappy", "EndStar" })
-			Set(ui, name, State(name, end.transform));
+			Scenes.Set(ui, name, State(name, end.transform));
 		tk2dButton next = Button("btn_continue", end.transform, -20), menu = Button("btn_menu", end.transform, -20), restart = Button("btn_restart", end.transform, -20);
-		Set(ui, "BtnContinue", next);
-		Set(ui, "BtnMenu", menu);
-		Set(ui, "BtnRestart", restart);
+		Scenes.Set(ui, "BtnContinue", next);
+		Scenes.Set(ui, "BtnMenu", menu);
+		Scenes.Set(ui, "BtnRestart", restart);
 		results.buttons = new[] { next, menu, restart };
 		results.BtnRestart = restart;
 		Navigator(end, menu, next);
@@ -205,13 +209,13 @@ public static class GameScene
 		Button("btn_zuma_tutorial_ok", tutorial.transform, -20).ButtonPressedEvent += source => ZumaController.instance.TutorialShown();
 		GameObject end = Window("ZumaLevelEnd", t, false, typeof(HH_UIZumaLevelEnd));
 		HH_UIZumaLevelEnd results = end.GetComponent<HH_UIZumaLevelEnd>();
-		Set(results, "TimeLabel", Label("Time", end.transform, typeof(HH_UILabel)).GetComponent<HH_UILabel>());
-		Set(results, "VirusesLabel", Label("Viruses", end.transform, typeof(HH_UILabel)).GetComponent<HH_UILabel>());
-		Set(results, "counter", Label("Obtained", end.transform, typeof(HH_UILabel), typeof(HH_AnimatedCounter)).GetComponent<HH_AnimatedCounter>());
-		Set(results, "balance", Label("Balance", end.transform, typeof(HH_UILabel), typeof(HH_AnimatedCounter)).GetComponent<HH_AnimatedCounter>());
+		Scenes.Set(results, "TimeLabel", Label("Time", end.transform, typeof(HH_UILabel)).GetComponent<HH_UILabel>());
+		Scenes.Set(results, "VirusesLabel", Label("Viruses", end.transform, typeof(HH_UILabel)).GetComponent<HH_UILabel>());
+		Scenes.Set(results, "counter", Label("Obtained", end.transform, typeof(HH_UILabel), typeof(HH_AnimatedCounter)).GetComponent<HH_AnimatedCounter>());
+		Scenes.Set(results, "balance", Label("Balance", end.transform, typeof(HH_UILabel), typeof(HH_AnimatedCounter)).GetComponent<HH_AnimatedCounter>());
 		tk2dButton next = Button("btn_zuma_continue", end.transform, -20);
-		Set(results, "buttons", new[] { next });
-		Set(results, "BtnContinue", next);
+		Scenes.Set(results, "buttons", new[] { next });
+		Scenes.Set(results, "BtnContinue", next);
 	}
 
 	static void Loading(HH_UIController ui)
@@ -224,7 +228,7 @@ public static class GameScene
 		Scenes.Object("loading_anim", visual);
 		Button("btn_continue", visual, -100).gameObject.SetActive(false);
 		ui.LoadingScreen = loading;
-		Set(ui, "LoadingLevelSubscreen", level);
+		Scenes.Set(ui, "LoadingLevelSubscreen", level);
 		loading.SetActive(false);
 	}
 
@@ -234,6 +238,16 @@ public static class GameScene
 		GameObject go = Scenes.Object(state, ui, components);
 		go.SetActive(active);
 		return go;
+	}
+
+	/// <summary>A popup with its text and a confirm button; the other button, if any, declines.</summary>
+	static void PopUp(string state, Transform t, string confirm, string decline)
+	{
+		GameObject window = Window(state, t, false, typeof(HH_UIInfoPopUp));
+		window.GetComponent<HH_UIInfoPopUp>().text = Label("text", window.transform);
+		tk2dButton ok = Button(confirm, window.transform, -60);
+		Scenes.Set(window.GetComponent<HH_UIInfoPopUp>(), "confirmButton", ok);
+		Navigator(window, decline == null ? ok : Back(decline, window.transform), ok);
 	}
 
 	static void Navigator(GameObject window, tk2dButton back, tk2dButton forward)
@@ -289,20 +303,5 @@ public static class GameScene
 	static Transform Find(HH_UIController ui, string path)
 	{
 		return ui.transform.Find(path);
-	}
-
-	/// <summary>A serialized field as the scene file sets it, private ones included.</summary>
-	static void Set(object target, string field, object value)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (info != null)
-			{
-				info.SetValue(target, value);
-				return;
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
 	}
 }

@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// The location "Australia", loaded additively into the game scene, and its cutscene. One unit is a
-/// screen pixel, as under the game's pixel-perfect camera: the waiting line on the left, seats, a bed
-/// with its doctors, the medomatic, a warehouse of pills, the nurse, the hazard and infection machines.
-/// Everything lives under the "Location"-tagged root, which the game destroys when the level is left.
+/// The location "Australia", loaded additively into the game scene, and its cutscene. Positions are in the
+/// game's units (its walkers go 35 a second): the waiting line on the left, seats, a bed with its doctors,
+/// the medomatic, a warehouse of pills, the nurse, the hazard and infection machines. Everything lives
+/// under the "Location"-tagged root, which the game destroys when the level is left.
 /// </summary>
 public static class LocationScene
 {
@@ -19,7 +18,7 @@ public static class LocationScene
 		root.tag = "Location";
 		Transform location = root.transform;
 		// Clicks and drags on the floor: every layer but "Ignore Raycast", where a patient lying in bed is.
-		Set(Scenes.Object("InteractionController", location, typeof(HH_InteractionController)).GetComponent<HH_InteractionController>(), "_layerMask", (LayerMask)~(1 << 2));
+		Scenes.Set(Scenes.Object("InteractionController", location, typeof(HH_InteractionController)).GetComponent<HH_InteractionController>(), "_layerMask", (LayerMask)~(1 << 2));
 
 		// The route graph: the line from the entrance to its head, a hall joining seats, bed,
 		// medomatic, warehouse and the doctors' and nurse's places.
@@ -61,7 +60,6 @@ public static class LocationScene
 		patients.dieVertex = v["Exit"];
 		patients.verticalHealthPrefab = EngineDriver.CreatePrefab("VerticalHealth", go =>
 			Scenes.Object("Bar", go.transform, typeof(tk2dSlicedSprite)).GetComponent<tk2dSlicedSprite>().dimensions = new Vector2(8, 60));
-		patients.infectionEffectPrefab = EngineDriver.CreatePrefab("InfectionEffect", go => { });
 		patients.bedCleaningFXPrefab = EngineDriver.CreatePrefab("BedCleaningFX", go => { });
 
 		HH_DiseaseController diseases = Scenes.Object("Diseases", location, typeof(HH_DiseaseController)).GetComponent<HH_DiseaseController>();
@@ -78,7 +76,6 @@ public static class LocationScene
 			Doctor("Professor", doctors.transform, "professor", true, v["ProfessorVertex"])
 		};
 		doctors.trashExample = Item("trash", HH_Item.ItemType.Trash, 0);
-		doctors.analysisExample = Item("analysis", HH_Item.ItemType.PersonalItem, 0);
 
 		Seat("Seat1", location, v["Seat1Vertex"]);
 		Seat("Seat2", location, v["Seat2Vertex"]);
@@ -98,14 +95,13 @@ public static class LocationScene
 		buttons.transform.localPosition = new Vector3(0, 80, -30);
 		bed.DoctorButton = Button("DoctorButton", buttons.transform, new Vector3(-30, 0, 0), new Vector3(40, 40, 10));
 		bed.ProfessorButton = Button("ProfessorButton", buttons.transform, new Vector3(30, 0, 0), new Vector3(40, 40, 10));
-		bed.inactiveDoctor = Inactive("InactiveDoctor", bed.transform);
 		Scenes.Object("ScreenHealthBar", bed.transform).transform.localPosition = new Vector3(70, 0, -30);
-		foreach (FieldInfo f in typeof(HH_Bed).GetFields())
+		foreach (System.Reflection.FieldInfo f in typeof(HH_Bed).GetFields())
 			if (f.FieldType == typeof(SerializedUnityAction))
 				f.SetValue(bed, new SerializedUnityAction());
 
 		HH_Cabinet medomatic = Interactive<HH_Cabinet>("Medomatic", location, v["CabinetVertex"], new Vector3(80, 80, 20));
-		Set(medomatic, "id", "medomatic");
+		Scenes.Set(medomatic, "id", "medomatic");
 		medomatic.cabinetType = CabinetType.Medomatic;
 		medomatic.OperationTime = 4f;
 		medomatic.CuredVertex = v["CabinetCuredVertex"];
@@ -119,13 +115,13 @@ public static class LocationScene
 
 		HH_HazardMachine hazard = Interactive<HH_HazardMachine>("HazardMachine", location, null, new Vector3(60, 60, 20));
 		hazard.transform.position = new Vector3(-100, 150, 20);
-		Set(hazard, "id", "hazard");
+		Scenes.Set(hazard, "id", "hazard");
 		hazard.Damage = 1.5f;
 		hazard.hazardEffect = Inactive("HazardEffect", hazard.transform);
 
 		HH_InfectionMachine infection = Interactive<HH_InfectionMachine>("InfectionMachine", location, null, new Vector3(60, 60, 20));
 		infection.transform.position = new Vector3(-20, 150, 20);
-		Set(infection, "id", "infection");
+		Scenes.Set(infection, "id", "infection");
 		infection.Damage = 1f;
 
 		Nurse(location, v["NurseVertex"]);
@@ -152,20 +148,6 @@ public static class LocationScene
 		GameObject go = Scenes.Object(name, parent, components);
 		go.SetActive(false);
 		return go;
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null)
-			{
-				f.SetValue(target, value);
-				return;
-			}
-		}
-		throw new ArgumentException(field);
 	}
 
 	static T Interactive<T>(string name, Transform parent, HH_PathingVertex vertex, Vector3 size) where T : HH_InteractiveObject

@@ -55,18 +55,12 @@ public static class ZumaScene
 			current[i] = Scenes.Object("current" + i, gun.transform, typeof(tk2dSprite));
 			next[i] = Scenes.Object("next" + i, gun.transform, typeof(tk2dSprite));
 		}
-		SetSerialized(switcher, "currentColors", current);
-		SetSerialized(switcher, "nextColors", next);
+		Scenes.Set(switcher, "currentColors", current);
+		Scenes.Set(switcher, "nextColors", next);
 		level.gunRoot = gun.transform;
 		level.shootPoint = Scenes.Object("ShootPoint", gun.transform).transform;
 		level.shootPoint.localPosition = new Vector3(0, 60, 0);
 		return level;
-	}
-
-	/// <summary>A private [SerializeField], as the scene file sets it.</summary>
-	static void SetSerialized(object target, string field, object value)
-	{
-		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
 	}
 
 	static BezierCurve Curve(string name, Transform parent, Vector3[] path)

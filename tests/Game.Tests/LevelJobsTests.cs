@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Jobs 4 and 6: hospital levels of the location "Australia" played from the map, through the host's
+/// scenes and commands.
+/// </summary>
+public class LevelJobsTests : GameTest
+{
+	static HH_Profile Profile { get { return HH_ProfileController.Instance.CurrentProfile; } }
+
+	static HH_Patient FirstPatient()
+	{
+		return GameObject.Find("Patients/Patient(Clone)").GetComponent<HH_Patient>();
+	}
+
+	[Fact]
+	public void ALevelFromTheMapIsPlayedThroughItsCutsceneTutorialAndPatientsWonSavedAndUnlocksTheNext()
+	{
+		Play.Start();
+		Play.NewProfile("Ann");
+		Play.Do("click btn_play", "wait 1", "click Level_1", "wait 1");
+		Assert.True(Play.Active("Cutscene_Australia"));
+		Play.Do("wait 6");
+		Assert.True(Profile.IsCutscenePlayed(0));
+		Assert.Equal("100", Play.Text("LoadingScreen/Visual/LoadingLevel/Goal_text_2"));
+		Play.Do("click btn_continue", "wait 2");
+		Assert.True(Play.Active("Tutorial_au_1/TutorialInfo_au_1"));
+		Assert.Equal(GameState.Tutorial, HH_GameController.Instance.State);
+
+		Play.Do("click TutorialInfo_au_1", "wait 7", "drag Patient(Clone) Seat1", "wait 1");
+		Assert.Equal("Seat1", FirstPatient().CurrentPatientReceiver.name);
+		Play.Do("drag Patient(Clone) Bed", "click DoctorButton", "wait 3");
+		HH_Bed bed = GameObject.Find("Bed").GetComponent<HH_Bed>();
+		Assert.Equal(HH_Bed.BedState.Order, bed.state);
+		Assert.True(Play.Active("Bed/OrderCloud/pills(Clone)"));
+		Play.Do("click Warehouse", "wait 3");
+		Assert.Equal(new[] { "pills" }, HH_Nurse.Instance.GetItemsInInventory());
+		Play.Do("click Bed", "wait 9");
+		Assert.Equal(1, HH_PointsController.Instance.CuredPatients);
+		Assert.Equal(60, HH_PointsController.Instance.Points);
+		Assert.Equal(HH_Bed.BedState.Dirty, bed.state);
+
+		Play.Do("click Bed", "wait 6", "drag Patient(Clone) Bed", "click DoctorButton", "wait 8", "click Bed", "wait 8",
+			"drag Patient(Clone) Bed", "click DoctorButton", "wait 3", "click Warehouse", "wait 3", "click Bed", "wait 16");
+		Assert.Equal("Level 1 passed", Play.Text("LevelEnd/LevelNumber"));
+		Assert.Equal(3, HH_PointsController.Instance.CuredPatients);
+		Assert.Equal(HH_PointsController.Instance.Points, Profile.GetScore(0, 0));
+		Assert.Equal(HH_PointsController.Instance.Points, Profile.Balance);
+		Assert.True(Profile.GetStarTarget(0, 0));
+		Assert.True(HH_AchievementsController.Instance.achievements.Single(a => a.ID == HH_AchievementsController.AchievementIDs.OneStarTarget).IsAchieved);
+		Assert.True(Profile.IsLevelUnlocked(0, 1));
+		Play.Do("click btn_menu", "wait 2");
+		Assert.True(Play.Active("Level_2/ActivLvllButton"));
+	}
+
+	[Fact]
+	public void ALevelWhosePatientsAllLeaveIsLostAndUnlocksNothing()
+	{
+		Play.Start();
+		Play.NewProfile("Ann");
+		Play.Do("click btn_play", "wait 1", "click Level_1", "wait 7", "click btn_continue", "wait 2", "click TutorialInfo_au_1", "wait 110");
+		HH_Patient leaving = FirstPatient();
+		Assert.True(leaving.HP <= 0);
+		Assert.Equal(HH_PatientController.Instance.dieVertex, leaving.currentPath.list.Last());
+
+		Play.Do("wait 30");
+		Assert.Equal("Level 1 failed", Play.Text("LevelEnd/LevelNumber"));
+		Assert.Equal(3, HH_PointsController.Instance.LostPatients);
+		Assert.Equal(-1, Profile.GetScore(0, 0));
+		Assert.False(Profile.IsLevelUnlocked(0, 1));
+	}
+
+	[Fact]
+	public void AnUpgradeBoughtWithTheCoinsEarnedRaisesWhatTheBedBringsInTheNextLevel()
+	{
+		Play.ResetStatics();
+		Scenes.RegisterAll();
+		EngineDriver.LoadScene(Scenes.First);
+		string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "job-upgrade.txt"))
+			.Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#") && l != "screen" && l != "quit").ToArray();
+		int shop = Array.IndexOf(lines, "click BedUpgrade");
+		Play.Do(lines.Take(shop).ToArray());
+		Assert.True(Profile.IsCanBuyFirstUpgrade);
+		Assert.Equal(HH_UIScreenState.UpgradeScreen, HH_UIController.Instance.CurrentState);
+		int balance = Profile.Balance;
+
+		int play = Array.IndexOf(lines, "key Return");
+		Play.Do(lines.Skip(shop).Take(play - shop).ToArray());
+		Assert.Equal(1, HH_ProfileController.Instance.GetUpgradeLevel(0));
+		Assert.Equal(balance - 100, Profile.Balance);
+		Assert.Equal(10, GameObject.Find("Bed").GetComponent<HH_Bed>().Price);
+		Assert.True(Play.Active("HH_UIController/UpgradeScreen"), "no upgrade screen with a forward button to start the level");
+
+		Play.Do(lines.Skip(play).ToArray());
+		// The first patient brought 60 in level 1, with the same care.
+		Assert.Equal(70, HH_PointsController.Instance.Points);
+		Assert.Equal(balance - 100 + 70, Profile.Balance);
+	}
+}
