@@ -29,7 +29,7 @@ public static class LocationScene
 			("Line1", -250, -150), ("LineHead", -200, -150), ("Hall", -150, -60), ("Seat1Vertex", -250, 0),
 			("Seat2Vertex", -190, 0), ("Center", -50, -60), ("BedVertex", 60, 40), ("BedDoctorVertex", 10, 60),
 			("BedCuredVertex", 60, -20), ("CabinetVertex", 60, -140), ("CabinetCuredVertex", 10, -140),
-			("NurseVertex", 130, -60), ("WarehouseVertex", 190, -20), ("TherapistVertex", 20, 130),
+			("NurseVertex", 130, -60), ("WarehouseVertex", 190, -20), ("GarbageVertex", 190, -100), ("TherapistVertex", 20, 130),
 			("SurgeonVertex", 60, 130), ("ProfessorVertex", 100, 130) })
 		{
 			v[p.Item1] = Scenes.Object(p.Item1, graph, typeof(HH_PathingVertex)).GetComponent<HH_PathingVertex>();
@@ -43,7 +43,8 @@ public static class LocationScene
 			new[] { "BedDoctorVertex", "TherapistVertex" }, new[] { "TherapistVertex", "SurgeonVertex" },
 			new[] { "SurgeonVertex", "ProfessorVertex" }, new[] { "Center", "CabinetCuredVertex" },
 			new[] { "CabinetCuredVertex", "CabinetVertex" }, new[] { "Center", "NurseVertex" },
-			new[] { "NurseVertex", "WarehouseVertex" }, new[] { "NurseVertex", "BedCuredVertex" } })
+			new[] { "NurseVertex", "WarehouseVertex" }, new[] { "NurseVertex", "BedCuredVertex" },
+			new[] { "NurseVertex", "GarbageVertex" } })
 		{
 			HH_PathingEdge edge = Scenes.Object(e[0] + "-" + e[1], graph, typeof(HH_PathingEdge)).GetComponent<HH_PathingEdge>();
 			edge.Vertex1 = v[e[0]];
@@ -112,6 +113,8 @@ public static class LocationScene
 		HH_Warehouse warehouse = Interactive<HH_Warehouse>("Warehouse", location, v["WarehouseVertex"], new Vector3(60, 60, 20));
 		warehouse.transform.position += new Vector3(0, 60, 0);
 		warehouse.Item = pills;
+
+		Interactive<HH_Garbage>("Garbage", location, v["GarbageVertex"], new Vector3(60, 60, 20)).transform.position += new Vector3(0, -60, 0);
 
 		HH_HazardMachine hazard = Interactive<HH_HazardMachine>("HazardMachine", location, null, new Vector3(60, 60, 20));
 		hazard.transform.position = new Vector3(-100, 150, 20);
@@ -242,7 +245,6 @@ public static class LocationScene
 		animation.AddClip(EngineDriver.Clip(2f, WrapMode.Once), HH_Constants.AnimationLevelLose);
 		Transform tray = Scenes.Object("Tray", rotation).transform;
 		nurse.TrayGameObject = tray.gameObject;
-		// Three slots: trash from cleaned beds stays on the tray, the game has no bin for it.
 		nurse.inventorySize = 3;
 		nurse.ItemAnchors = new Transform[3];
 		nurse.offsetItemZ = new float[3];

@@ -19,10 +19,20 @@ public class HF_LogosBuilder : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called by the last logo of the chain.
+	/// Called by the last logo of the chain: the game scene loads once the loading screen shows.
 	/// </summary>
 	public void LaunchGame ()
 	{
-		Application.LoadLevel("Game");
+		if (HF_LoadingScreen.Instance == null)
+		{
+			Application.LoadLevel("Game");
+			return;
+		}
+		HF_LoadingScreen.Instance.OnLoadingShowed = () =>
+		{
+			HF_LoadingScreen.Instance.OnLoadingShowed = null;
+			Application.LoadLevel("Game");
+		};
+		HF_LoadingScreen.Instance.Show();
 	}
 }

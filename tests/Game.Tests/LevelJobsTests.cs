@@ -44,8 +44,11 @@ public class LevelJobsTests : GameTest
 		Assert.Equal(60, HH_PointsController.Instance.Points);
 		Assert.Equal(HH_Bed.BedState.Dirty, bed.state);
 
-		Play.Do("click Bed", "wait 6", "drag Patient(Clone) Bed", "click DoctorButton", "wait 8", "click Bed", "wait 8",
-			"drag Patient(Clone) Bed", "click DoctorButton", "wait 3", "click Warehouse", "wait 3", "click Bed", "wait 16");
+		Play.Do("click Bed", "wait 6", "drag Patient(Clone) Bed", "click DoctorButton", "wait 8", "click Bed", "wait 8");
+		Assert.Contains("trash", HH_Nurse.Instance.GetItemsInInventory());
+		Play.Do("click Garbage", "wait 8");
+		Assert.Empty(HH_Nurse.Instance.GetItemsInInventory());
+		Play.Do("drag Patient(Clone) Bed", "click DoctorButton", "wait 3", "click Warehouse", "wait 3", "click Bed", "wait 16");
 		Assert.Equal("Level 1 passed", Play.Text("LevelEnd/LevelNumber"));
 		Assert.Equal(3, HH_PointsController.Instance.CuredPatients);
 		Assert.Equal(HH_PointsController.Instance.Points, Profile.GetScore(0, 0));
