@@ -100,6 +100,12 @@ public static class Program
 		GameObject go = Find(nameOrPath);
 		if (go == null)
 			return false;
+		Click(go);
+		return true;
+	}
+
+	public static void Click(GameObject go)
+	{
 		Vector3 point = ScreenPoint(go);
 		EngineDriver.SetMouse(point, false);
 		EngineDriver.Step(1);
@@ -107,7 +113,6 @@ public static class Program
 		EngineDriver.Step(2);
 		EngineDriver.SetMouse(point, false);
 		EngineDriver.Step(2);
-		return true;
 	}
 
 	public static bool Drag(string from, string to)

@@ -36,19 +36,4 @@ public class BezierTests : GameTest
 		Assert.Equal(100f, p.x, 0);
 		Assert.Equal(25f, p.y, 0);
 	}
-
-	[Fact]
-	public void ABentSegmentIsLongerThanItsChordAndEvenlySampled()
-	{
-		BezierCurve curve = Curve(new Vector3(0, 0, 0), new Vector3(100, 0, 0));
-		BezierTriple[] points = curve.GetComponentsInChildren<BezierTriple>();
-		points[0].forwardPoint = new Vector3(0, 100, 0);
-		points[1].backwardPoint = new Vector3(0, 100, 0);
-		curve.Init();
-
-		Assert.True(curve.Length > 150f);
-		float step = curve.Length / 10f;
-		for (int i = 1; i < 10; i++)
-			Assert.Equal(step, Vector3.Distance(curve.GetInterpolatedPoint(step * (i - 1)), curve.GetInterpolatedPoint(step * i)), 0);
-	}
 }

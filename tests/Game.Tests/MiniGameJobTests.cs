@@ -6,18 +6,6 @@ public class MiniGameJobTests : GameTest
 {
 	static ZumaController Zuma { get { return ZumaController.instance; } }
 
-	/// <summary>Presses and releases the mouse over a ball, as a tap on the screen.</summary>
-	static void Tap(ZumaBallPair pair)
-	{
-		Vector3 point = Program.ScreenPoint(pair.CurrBalls.firstBall.gameObject);
-		EngineDriver.SetMouse(point, false);
-		EngineDriver.Step(1);
-		EngineDriver.SetMouse(point, true);
-		EngineDriver.Step(2);
-		EngineDriver.SetMouse(point, false);
-		EngineDriver.Step(2);
-	}
-
 	/// <summary>A ball that, painted in the gun's colour, joins two of that colour; else the newest ball.</summary>
 	static ZumaBallPair Target()
 	{
@@ -62,7 +50,7 @@ public class MiniGameJobTests : GameTest
 		for (int shot = 0; shot < 200 && !Play.Active("ZumaLevelEnd"); shot++)
 		{
 			if (Zuma.balls.Count > 0)
-				Tap(Target());
+				Program.Click(Target().CurrBalls.firstBall.gameObject);
 			EngineDriver.Run(0.3f);
 		}
 		int points = Zuma.points;
@@ -103,7 +91,7 @@ public class MiniGameJobTests : GameTest
 		int aimedType = aimed.Type;
 		ZumaGunSwitcher.instance.currentType = 3;
 
-		Tap(aimed);
+		Program.Click(aimed.CurrBalls.firstBall.gameObject);
 
 		Assert.Equal(3, nearest.Type);
 		Assert.Equal(aimedType, aimed.Type);
