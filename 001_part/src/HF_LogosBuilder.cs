@@ -23,11 +23,6 @@ public class HF_LogosBuilder : MonoBehaviour
 	/// </summary>
 	public void LaunchGame ()
 	{
-		if (HF_LoadingScreen.Instance == null)
-		{
-			Application.LoadLevel("Game");
-			return;
-		}
 		HF_LoadingScreen.Instance.OnLoadingShowed = () =>
 		{
 			HF_LoadingScreen.Instance.OnLoadingShowed = null;

@@ -24,12 +24,6 @@ public class HH_HazardMachine : HH_InteractiveObject
 		Instance = this;
 	}
 
-	protected override void OnDestroy()
-	{
-		base.OnDestroy();
-		Instance = null;
-	}
-
 	public override string ID
 	{
 		get { return id; }

@@ -15,8 +15,6 @@ public class HH_PathingEdge : HH_PathingUnit {
     [HideInInspector] public HH_PathingVertex EscalatorStartVertex;
     [HideInInspector] public HH_PathingVertex EscalatorFinishVertex;
 
-    public int HumansOn { get; private set; }
-
     void Awake() {
         EscalatorStartVertex = EscalatorFrom1To2 ? Vertex1 : Vertex2;
         EscalatorFinishVertex = EscalatorFrom1To2 ? Vertex2 : Vertex1;
@@ -32,7 +30,6 @@ public class HH_PathingEdge : HH_PathingUnit {
     }
 
     public void HumanOn(bool on) {
-        HumansOn += on ? 1 : -1;
     }
 
     public HH_PathingVertex ReturnNextVertex() {

@@ -4,7 +4,6 @@ using UnityEngine;
 public class HH_PathingVertex : HH_PathingUnit {
 
     public event Action<HH_PathingVertex> OnUnoccupied;
-    public event Action<HH_PathingVertex> OnNurseCheckIn;
 
     private bool occupied;
 
@@ -31,8 +30,5 @@ public class HH_PathingVertex : HH_PathingUnit {
     }
 
     public void NurseCheckIn() {
-        if (OnNurseCheckIn != null) {
-            OnNurseCheckIn(this);
-        }
     }
 }

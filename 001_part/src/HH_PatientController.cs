@@ -112,7 +112,7 @@ public class HH_PatientController : MonoBehaviour
 	{
 		if (HH_TutorialController.Instance)
 		{
-			HH_TutorialController.Instance.OnEvent("OnPatientArrived", null);
+			HH_TutorialController.Instance.OnEvent("OnPatientArrived");
 		}
 	}
 
@@ -120,7 +120,7 @@ public class HH_PatientController : MonoBehaviour
 	{
 		if (HH_TutorialController.Instance)
 		{
-			HH_TutorialController.Instance.OnEvent("OnPatientAngry", null);
+			HH_TutorialController.Instance.OnEvent("OnPatientAngry");
 		}
 	}
 }

@@ -27,11 +27,6 @@ public class HH_TutorialController : MonoBehaviour
 		maximumQueueLength = 0;
 	}
 
-	void OnDestroy()
-	{
-		maximumQueueLength = 0;
-	}
-
 	/// <summary>
 	/// The event is named after the handler, so the handler learns which event fired.
 	/// </summary>
@@ -44,19 +39,19 @@ public class HH_TutorialController : MonoBehaviour
 		}
 	}
 
-	public void OnOrder(string name, GameObject source) { OnEvent(name, source); }
-	public void OnHealed(string name, GameObject source) { OnEvent(name, source); }
-	public void OnCleaned(string name, GameObject source) { OnEvent(name, source); }
-	public void OnPatient(string name, GameObject source) { OnEvent(name, source); }
-	public void OnProfessorCalled(string name, GameObject source) { OnEvent(name, source); }
-	public void OnPossibleCombo(string name, GameObject source) { OnEvent(name, source); }
+	public void OnOrder(string name, GameObject source) { OnEvent(name); }
+	public void OnHealed(string name, GameObject source) { OnEvent(name); }
+	public void OnCleaned(string name, GameObject source) { OnEvent(name); }
+	public void OnPatient(string name, GameObject source) { OnEvent(name); }
+	public void OnProfessorCalled(string name, GameObject source) { OnEvent(name); }
+	public void OnPossibleCombo(string name, GameObject source) { OnEvent(name); }
 
 	public void OnSeatUsed()
 	{
-		OnEvent("OnSeatUsed", null);
+		OnEvent("OnSeatUsed");
 	}
 
-	public void OnEvent(string name, GameObject source)
+	public void OnEvent(string name)
 	{
 		if (currentTutorial)
 		{

@@ -14,15 +14,6 @@ public class HH_UILevelEnd : MonoBehaviour {
 	}
 
 	[SerializeField]
-	float counterMinTime = 0.5f;
-	[SerializeField]
-	float counterMaxTime = 1.5f;
-	[SerializeField]
-	int counterMinPoints = 50;
-	[SerializeField]
-	int counterMaxPoints = 900;
-
-	[SerializeField]
 	float obtainedFxDelay = 0.5f;
 
 	public HH_AnimatedCounter counter;
@@ -52,10 +43,6 @@ public class HH_UILevelEnd : MonoBehaviour {
 	void OnEnable () {
 		finished = false;
 		counter.Points = HH_PointsController.Instance.Points;
-		counter.minTime = counterMinTime;
-		counter.maxTime = counterMaxTime;
-		counter.minPoints = counterMinPoints;
-		counter.maxPoints = counterMaxPoints;
 		counter.Play();
 		Invoke("CountBalance", counter.GetTotalTime() + obtainedFxDelay);
 	}

@@ -1,15 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// The game's own cursor: while the system cursor is off, the cursor object follows the mouse.
+/// Switches between the system cursor and the game's own one. Nothing here switches the system
+/// cursor off, so there is no own cursor to move.
 /// </summary>
 public class HH_UISwitchCursor : MonoBehaviour
 {
 	public static HH_UISwitchCursor Instance;
 
 	public static bool IsMouseSystem = true;
-
-	public Transform cursor;
 
 	private void Awake()
 	{
@@ -18,9 +17,5 @@ public class HH_UISwitchCursor : MonoBehaviour
 
 	public void ProcessCursorRelativePosition()
 	{
-		if (IsMouseSystem || !cursor)
-			return;
-		Vector3 position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		cursor.position = new Vector3(position.x, position.y, cursor.position.z);
 	}
 }

@@ -25,7 +25,7 @@ namespace UnityEngine
 		internal bool playing;
 		internal float time;
 
-		public AnimationState(AnimationClip clip)
+		internal AnimationState(AnimationClip clip)
 		{
 			this.clip = clip;
 			wrapMode = clip.wrapMode;

@@ -1,13 +1,9 @@
-// Stand-in for the engine's coroutine types: YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation.
+// Stand-in for the engine's coroutine types: Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation.
 using System.Collections;
 
 namespace UnityEngine
 {
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
@@ -22,7 +18,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 
@@ -32,16 +28,16 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
+	public sealed class WaitForFixedUpdate
 	{
 	}
 
 	// A finished operation unless it is a scene load, which EngineDriver advances frame by frame.
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		internal bool done = true;
 		internal float progressValue = 1f;
@@ -50,11 +46,6 @@ namespace UnityEngine
 		internal AsyncOperation()
 		{
 			allowSceneActivation = true;
-		}
-
-		internal static AsyncOperation Done()
-		{
-			return new AsyncOperation();
 		}
 
 		public bool isDone { get { return done; } }

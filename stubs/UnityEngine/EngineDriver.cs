@@ -20,7 +20,6 @@ namespace UnityEngine
 		internal static readonly List<string> sceneNames = new List<string>();
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<GameObject> prefabs = new List<GameObject>();
-		static readonly List<string> prefabPaths = new List<string>();
 		static List<GameObject> pendingWake = new List<GameObject>();
 		internal static readonly List<Object> pendingDestroy = new List<Object>();
 		internal static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
@@ -83,12 +82,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void RegisterPrefab(string resourcesPath, Object asset)
-		{
-			prefabPaths.Add(resourcesPath);
-			Resources.Register(resourcesPath, asset);
-		}
-
 		/// <summary>An animation clip as an imported asset gives it, for Animation.AddClip.</summary>
 		public static AnimationClip Clip(float length, WrapMode wrapMode)
 		{
@@ -148,11 +141,8 @@ namespace UnityEngine
 			foreach (GameObject go in objects.Concat(prefabs).ToArray())
 				if (go.transform.parent == null)
 					go.DestroyNow();
-			foreach (string path in prefabPaths)
-				Resources.Register(path, null);
 			objects.Clear();
 			prefabs.Clear();
-			prefabPaths.Clear();
 			pendingWake.Clear();
 			pendingDestroy.Clear();
 			loads.Clear();
@@ -218,9 +208,6 @@ namespace UnityEngine
 					Call(i.owner, m, null);
 			}
 			foreach (Animation a in ActiveComponents<Animation>())
-				if (a.enabled)
-					a.Tick(Time.deltaTime);
-			foreach (Animator a in ActiveComponents<Animator>())
 				if (a.enabled)
 					a.Tick(Time.deltaTime);
 			Call("LateUpdate");

@@ -34,12 +34,6 @@ namespace UnityEngine
 				EngineDriver.StopCoroutines(this, routine);
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				EngineDriver.StopCoroutines(this, routine);
-		}
-
 		public void StopAllCoroutines()
 		{
 			EngineDriver.StopCoroutines(this, null);
@@ -59,11 +53,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			EngineDriver.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return EngineDriver.invokes.Exists(i => i.owner == (object)this && i.method == methodName);
 		}
 	}
 }

@@ -9,8 +9,5 @@ namespace UnityEngine
 
 		// Upper bound excluded.
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
-
-		// Both bounds included.
-		public static float Range(float min, float max) { return min + (max - min) * (float)(rng.Next(0x1000001) / (double)0x1000000); }
 	}
 }

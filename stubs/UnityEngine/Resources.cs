@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: registered prefabs, text files next to the program, blank placeholders for missing art.
+// Stand-in for UnityEngine.Resources: text files next to the program, blank placeholders for missing art.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,11 +9,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 		static readonly string[] textExtensions = { ".txt", ".xml", ".bytes", "" };
-
-		internal static void Register(string path, Object asset)
-		{
-			assets[path] = asset;
-		}
 
 		public static Object Load(string path)
 		{
@@ -59,7 +54,7 @@ namespace UnityEngine
 
 		public static AsyncOperation UnloadUnusedAssets()
 		{
-			return AsyncOperation.Done();
+			return new AsyncOperation();
 		}
 	}
 }

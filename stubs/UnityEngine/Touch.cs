@@ -3,15 +3,11 @@ namespace UnityEngine
 {
 	public enum TouchPhase
 	{
-		Began,
-		Moved,
-		Stationary,
-		Ended,
-		Canceled
+		Began
 	}
 
 	public struct Touch
 	{
-		public TouchPhase phase { get; internal set; }
+		public TouchPhase phase { get; }
 	}
 }

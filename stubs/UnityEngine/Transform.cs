@@ -9,17 +9,14 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal readonly List<Transform> children = new List<Transform>();
 		Transform parentField;
-		Vector3 localPositionField;
-		Quaternion localRotationField = Quaternion.identity;
-		Vector3 localScaleField = Vector3.one;
 
 		internal Transform()
 		{
 		}
 
-		public Vector3 localPosition { get { return localPositionField; } set { localPositionField = value; } }
-		public Quaternion localRotation { get { return localRotationField; } set { localRotationField = value; } }
-		public Vector3 localScale { get { return localScaleField; } set { localScaleField = value; } }
+		public Vector3 localPosition { get; set; }
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
@@ -63,26 +60,22 @@ namespace UnityEngine
 			localRotation = localRotation * new Quaternion(a.x, a.y, a.z, (float)Math.Cos(angle * Math.PI / 360));
 		}
 
+		// The world position, rotation and scale stay.
 		public Transform parent
 		{
 			get { return parentField; }
-			set { SetParent(value); }
-		}
-
-		public void SetParent(Transform parent, bool worldPositionStays = true)
-		{
-			Vector3 p = position, s = lossyScale;
-			Quaternion r = rotation;
-			bool was = gameObject.activeInHierarchy;
-			Attach(parent);
-			if (worldPositionStays)
+			set
 			{
+				Vector3 p = position, s = lossyScale;
+				Quaternion r = rotation;
+				bool was = gameObject.activeInHierarchy;
+				Attach(value);
 				position = p;
 				rotation = r;
-				localScale = parent == null ? s : Divide(s, parent.lossyScale);
+				localScale = value == null ? s : Divide(s, value.lossyScale);
+				if (was != gameObject.activeInHierarchy)
+					gameObject.ActiveChanged(!was);
 			}
-			if (was != gameObject.activeInHierarchy)
-				gameObject.ActiveChanged(!was);
 		}
 
 		internal void Attach(Transform parent)

@@ -6,12 +6,10 @@ namespace adsystem {
 /// JNI side of the communicator: the modules pass its Java object to their Java constructors.
 /// </summary>
 public sealed class Communicator {
-	IntPtr nativeRef = IntPtr.Zero;
-	
 	/// <summary>
-	/// JNI global reference to the Java com.dortarex.adsystem.Communicator, zero while none exists.
+	/// JNI global reference to the Java com.dortarex.adsystem.Communicator; none exists off the phone.
 	/// </summary>
-	public IntPtr GetRef() { return nativeRef; }
+	public IntPtr GetRef() { return IntPtr.Zero; }
 }
 
 }
