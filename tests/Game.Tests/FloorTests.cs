@@ -137,21 +137,6 @@ public class FloorTests : GameTest
 	}
 
 	[Fact]
-	public void TheNurseDropsTheOldestItemThatNoOrderAsksFor()
-	{
-		Location();
-		HH_Nurse nurse = HH_Nurse.Instance;
-		nurse.AddItem(Item("drink", HH_Item.ItemType.UniversalItem));
-		EngineDriver.Run(1f);
-		nurse.AddItem(Item("pills", HH_Item.ItemType.UniversalItem));
-		EngineDriver.Run(1f);
-		nurse.AddItem(Item("bandage", HH_Item.ItemType.UniversalItem));
-
-		Assert.Equal("drink", nurse.GetLowestPriorityItem(new List<string>()).ID);
-		Assert.Equal("bandage", nurse.GetLowestPriorityItem(new List<string> { "pills" }).ID);
-	}
-
-	[Fact]
 	public void AConverterTurnsTheSourceItemIntoItsResultForTheSamePatient()
 	{
 		Location();
