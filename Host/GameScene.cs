@@ -19,9 +19,9 @@ public static class GameScene
 		Scenes.Object("tk2dUIManager", null, typeof(tk2dUIManager));
 		Scenes.Object("AdSystemBridge", null, typeof(AdSystemBridge));
 		HH_UIController ui = UI();
+		Scenes.Object("Settings", null, typeof(HH_AudioController), typeof(HH_LocalizationController), typeof(HH_UISwitchFullscreen), typeof(HH_UISwitchCursor));
 		Scenes.Object("HH_SaveController", null, typeof(HH_SaveController));
 		Profiles(ui.transform);
-		Scenes.Object("Settings", null, typeof(HH_AudioController), typeof(HH_LocalizationController), typeof(HH_UISwitchFullscreen), typeof(HH_UISwitchCursor));
 		HH_GameController game = Scenes.Object("HH_GameController", null, typeof(HH_GameController)).GetComponent<HH_GameController>();
 		game.ZumaButton = Find(ui, "LevelSelectPopUp/btn_minigame").GetComponent<tk2dButton>();
 
@@ -57,16 +57,17 @@ public static class GameScene
 		Opens(Button("btn_profile", menu.transform, -20), HH_UIScreenState.AccountsPopUp);
 		Button("btn_restore", Scenes.Object("A_Left_Buttons", menu.transform).transform, -20).ButtonPressedEvent += source => HH_InAppsController.Instance.RestoreTransactions(source);
 		Button("btn_wallpaper", menu.transform, -20, typeof(HH_Wallpaper)).GetComponent<HH_Wallpaper>().scrollBar = Scenes.Object("wallpapers", menu.transform, typeof(tk2dUIScrollbar)).GetComponent<tk2dUIScrollbar>();
+		Navigator(menu, null, null);
 
 		Map(t);
-
-		GameObject languages = Window("LanguagesPopUp", t);
-		Navigator(languages, Back("btn_en", languages.transform), null);
 
 		PopUp("InfoPopUp", t, "btn_info_ok", null);
 		// The offers shown on the map after a location's last level: buy the next pack, or not.
 		PopUp("OfferCongratulationsAPopUp", t, "btn_offer_a_buy", "btn_offer_a_no");
 		PopUp("OfferCongratulationsBPopUp", t, "btn_offer_b_buy", "btn_offer_b_no");
+		GameObject coins = Window("NotEnoughCoinsPopUp", t);
+		Label("text", coins.transform).text = "Not enough coins.";
+		Navigator(coins, Back("btn_coins_back", coins.transform), null);
 
 		GameObject download = Window("DownloadDLCPopUp", t, false, typeof(HH_UIDownloadDlcPopUp));
 		HH_UIDownloadDlcPopUp popup = download.GetComponent<HH_UIDownloadDlcPopUp>();

@@ -148,6 +148,9 @@ public static class Program
 			tk2dTextMesh text = go.GetComponent<tk2dTextMesh>();
 			if (text != null && !string.IsNullOrEmpty(text.text))
 				line += " \"" + text.text.Replace("\n", "\\n") + "\"";
+			tk2dUITextInput input = go.GetComponent<tk2dUITextInput>();
+			if (input != null)
+				line += " [" + input.Text + "]";
 			tk2dBaseSprite sprite = go.GetComponent<tk2dBaseSprite>();
 			if (sprite != null && sprite.color.a < 1f)
 				line += " (alpha " + sprite.color.a.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + ")";

@@ -18,6 +18,11 @@ public class HH_ProfileCreateButton : MonoBehaviour
         button.ButtonPressedEvent += onButton;
     }
 
+    private void OnEnable()
+    {
+        nameInput.Text = HH_ProfileController.Instance.GetNewName();
+    }
+
     private void Destroy()
     {
         if (button)

@@ -869,12 +869,12 @@ public class HH_UIController : MonoBehaviour
 			}
 		}
 
+		Instance.CurrentState = HH_UIScreenState.LevelSelectPopUp;
+
 		// History is reset so Back from level select leads to MainMenu, not into the finished
 		// level.
 		StatesHistory.Clear();
 		StatesHistory.Add(HH_UIScreenState.MainMenu);
-
-		Instance.CurrentState = HH_UIScreenState.LevelSelectPopUp;
 
 		HH_AudioController.EnableMenuMusic();
 	}

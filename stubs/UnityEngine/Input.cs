@@ -32,7 +32,8 @@ namespace UnityEngine
 			mouseHeld = pressed;
 		}
 
-		internal static void PressKey(KeyCode key) { keysDown.Add(key); }
+		// Backspace also types its character, as a keyboard does.
+		internal static void PressKey(KeyCode key) { keysDown.Add(key); if (key == KeyCode.Backspace) inputString += "\b"; }
 
 		internal static void TypeText(string s) { inputString += s; }
 

@@ -3,6 +3,7 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
+		Backspace = 8,
 		Return = 13,
 		Escape = 27,
 		KeypadEnter = 271,

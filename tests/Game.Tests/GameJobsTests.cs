@@ -53,9 +53,17 @@ public static class Play
 			Program.Run(command);
 	}
 
-	public static void NewProfile(string name)
+	/// <summary>A first run's profile screen: the first slot, with the name the field offers.</summary>
+	public static void NewProfile()
 	{
-		Do("click btn_en", "wait 1", "click btn_profile", "wait 1", "click btn_profile_0", "wait 1", "click name_input", "type " + name, "click btn_create", "wait 1");
+		Do("click btn_profile_0", "wait 1", "click btn_create", "wait 1");
+	}
+
+	public static void Erase()
+	{
+		Do("click name_input");
+		for (int i = 0; i < 8; i++)
+			Do("key Backspace");
 	}
 
 	public static bool Active(string path)
@@ -72,25 +80,29 @@ public static class Play
 public class GameJobsTests : GameTest
 {
 	[Fact]
-	public void AFirstRunShowsTheLanguagePopupOverTheMainMenuAndTheNextRunDoesNot()
+	public void AFirstRunOpensTheProfileScreenAndEscapeOnTheMainMenuLeavesItUp()
 	{
 		Play.Start();
-		Assert.True(Play.Active("HH_UIController/MainMenu/btn_play"));
-		Assert.True(Play.Active("LanguagesPopUp/btn_en"));
-		Play.Quit();
-
-		Play.Start();
-		Assert.False(Play.Active("LanguagesPopUp"));
 		Assert.Equal(HH_UIScreenState.AccountsPopUp, HH_UIController.Instance.CurrentState);
+		Assert.True(Play.Active("AccountsPopUp/btn_profile_0"));
+
+		Play.Do("click btn_accounts_back", "wait 1", "key Escape", "wait 1");
+		Assert.Equal(HH_UIScreenState.MainMenu, HH_UIController.Instance.CurrentState);
+		Assert.True(Play.Active("HH_UIController/MainMenu/btn_play"));
 	}
 
 	[Fact]
 	public void ProfilesAreCreatedWithCleanNamesDeletedAndFoundByTheNextRun()
 	{
 		Play.Start();
-		Play.Do("click btn_en", "wait 1", "click btn_profile", "wait 1", "click btn_profile_0", "wait 1", "click btn_create", "wait 1");
+		Play.Do("click btn_profile_0", "wait 1");
+		Play.Erase();
+		Play.Do("click btn_create", "wait 1");
 		Assert.False(HH_ProfileController.Instance.ProfileExists(0));
-		Play.Do("click name_input", "type Ann   Lee", "click btn_create", "wait 1", "click btn_profile", "wait 1", "click btn_profile_1", "wait 1", "click btn_create", "wait 1");
+		Play.Do("click name_input", "type Ann   Lee", "click btn_create", "wait 1", "click btn_profile", "wait 1", "click btn_profile_1", "wait 1");
+		Assert.Equal("Player 1", GameObject.Find("name_input").GetComponent<tk2dUITextInput>().Text);
+		Play.Erase();
+		Play.Do("type Ann Lee", "click btn_create", "wait 1");
 		Assert.Equal("A profile with this name already exists.\nPlease choose another name.", Play.Text("InfoPopUp/text"));
 		Play.Do("click btn_info_ok", "wait 1", "click name_input", "type 2", "click btn_create", "wait 1", "click btn_profile", "wait 1");
 		Assert.Equal("Ann Lee2", Play.Text("btn_profile_1/name"));
@@ -111,7 +123,7 @@ public class GameJobsTests : GameTest
 	public void TheMapShowsTheFirstLevelOpenAndRefusesTheLockedOne()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		Play.Do("click btn_play", "wait 1");
 		Assert.True(Play.Active("Level_1/ActivLvllButton"));
 		Assert.True(Play.Active("Level_2/NonActivLvllButton"));
@@ -127,7 +139,7 @@ public class GameJobsTests : GameTest
 	public void ALevelPausesWithItsClockStoppedAndResumesWithEscape()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		Play.Do("click btn_play", "wait 1", "click Level_1", "wait 8", "click btn_continue", "wait 5", "click btn_pause", "wait 1");
 		Assert.True(Play.Active("Pause/btn_resume"));
 		float gameTime = HH_GameController.Instance.GameTime;
@@ -144,7 +156,7 @@ public class GameJobsTests : GameTest
 	public void APackPurchaseEndsUnpaidAndTheDownloadPopupStops()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		Play.Do("click btn_restore", "wait 1", "click btn_play", "wait 1", "click Pack_CE", "wait 2");
 		Assert.False(HH_UILevelSelect.Packs[1].Bought);
 		Assert.True(Play.Active("Mexico/locked"));
@@ -160,7 +172,7 @@ public class GameJobsTests : GameTest
 	public void TheWallpaperButtonReportsFailureAndTheAdSystemsCoinsReachTheProfile()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		Play.Do("click btn_wallpaper", "wait 3");
 		Assert.Equal("The wallpapers could not be saved.", Play.Text("InfoPopUp/text"));
 		Play.Do("click btn_info_ok", "wait 1");

@@ -21,7 +21,7 @@ public class LevelJobsTests : GameTest
 	public void ALevelFromTheMapIsPlayedThroughItsCutsceneTutorialAndPatientsWonSavedAndUnlocksTheNext()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		Play.Do("click btn_play", "wait 1", "click Level_1", "wait 1");
 		Assert.True(Play.Active("Cutscene_Australia"));
 		Play.Do("wait 6");
@@ -58,13 +58,16 @@ public class LevelJobsTests : GameTest
 		Assert.True(Profile.IsLevelUnlocked(0, 1));
 		Play.Do("click btn_menu", "wait 2");
 		Assert.True(Play.Active("Level_2/ActivLvllButton"));
+		Play.Do("click btn_map_back", "wait 1");
+		Assert.Equal(HH_UIScreenState.MainMenu, HH_UIController.Instance.CurrentState);
+		Assert.True(Play.Active("MainMenu/btn_play"));
 	}
 
 	[Fact]
 	public void ALevelWhosePatientsAllLeaveIsLostAndUnlocksNothing()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		Play.Do("click btn_play", "wait 1", "click Level_1", "wait 7", "click btn_continue", "wait 2", "click TutorialInfo_au_1", "wait 110");
 		HH_Patient leaving = FirstPatient();
 		Assert.True(leaving.HP <= 0);
@@ -91,16 +94,18 @@ public class LevelJobsTests : GameTest
 		Assert.Equal(HH_UIScreenState.UpgradeScreen, HH_UIController.Instance.CurrentState);
 		int balance = Profile.Balance;
 
-		int play = Array.IndexOf(lines, "key Return");
-		Play.Do(lines.Skip(shop).Take(play - shop).ToArray());
-		Assert.Equal(1, HH_ProfileController.Instance.GetUpgradeLevel(0));
-		Assert.Equal(balance - 100, Profile.Balance);
+		int refused = Array.IndexOf(lines, "click btn_coins_back"), play = Array.IndexOf(lines, "key Return");
+		Play.Do(lines.Skip(shop).Take(refused - shop).ToArray());
+		Assert.Equal("Not enough coins.", Play.Text("NotEnoughCoinsPopUp/text"));
+		Assert.Equal(new[] { 2, 0 }, new[] { HH_ProfileController.Instance.GetUpgradeLevel(0), HH_ProfileController.Instance.GetUpgradeLevel(1) });
+		Assert.Equal(balance - 300, Profile.Balance);
+		Play.Do(lines.Skip(refused).Take(play - refused).ToArray());
 		Assert.Equal(10, GameObject.Find("Bed").GetComponent<HH_Bed>().Price);
 		Assert.True(Play.Active("HH_UIController/UpgradeScreen"), "no upgrade screen with a forward button to start the level");
 
 		Play.Do(lines.Skip(play).ToArray());
 		// The first patient brought 60 in level 1, with the same care.
 		Assert.Equal(70, HH_PointsController.Instance.Points);
-		Assert.Equal(balance - 100 + 70, Profile.Balance);
+		Assert.Equal(balance - 300 + 70, Profile.Balance);
 	}
 }

@@ -40,7 +40,7 @@ public class LevelRulesTests : GameTest
 	public void PatientsComeAtTheirTimesAndWaitOutsideWhileTheLineIsFull()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		HH_GameController.Instance.LoadLevel("Australia", 2);
 		Play.Do("wait 7", "click btn_continue", "wait 1.5");
 		Assert.Equal(0, Patients());
@@ -65,7 +65,7 @@ public class LevelRulesTests : GameTest
 	public void OpeningAnUpgradePreviewsItsNextLevelAndClosingItGoesBack()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		HH_ProfileController.Instance.CurrentProfile.IsCanBuyFirstUpgrade = true;
 		HH_ProfileController.Instance.SetUpgradeLevel(0, 1);
 		HH_GameController.Instance.LoadLevel("Australia", 2);

@@ -31,7 +31,7 @@ public class MiniGameJobTests : GameTest
 	public void TheMiniGameFromTheMapTeachesOnceRollsBallsAndPaysItsPointsIntoTheBalance()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		for (int level = 0; level < HH_Profile.LevelsCount; level++)
 			HH_ProfileController.Instance.CurrentProfile.SetScore(0, level, 100);
 		HH_ProfileController.Instance.Save();

@@ -83,7 +83,7 @@ public class ProfileTests : GameTest
 			Assert.True(points.OnPointsReceived(10));
 			Assert.Equal(15, raised);
 
-			Play.NewProfile("Ann");
+			Play.NewProfile();
 			Assert.Equal(15, HH_ProfileController.Instance.CurrentProfile.Balance);
 		}
 		finally

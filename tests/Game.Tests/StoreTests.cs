@@ -23,7 +23,7 @@ public class StoreTests : GameTest
 	public void AGooglePurchaseEndsUnpaidWithTheStoresMessageAndAnotherCanStart()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		MarketModule google = HH_InAppsController.Instance.marketModule;
 		string error = null;
 		bool paid = false;
@@ -48,7 +48,7 @@ public class StoreTests : GameTest
 		EngineDriver.RegisterScene("Game", () => { GameScene.Build(); GameObject.Find("HH_InAppsController").GetComponent<HH_InAppsController>()._amazonStore = true; });
 		EngineDriver.LoadScene("Game");
 		EngineDriver.Run(1f);
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		Assert.IsType<EditorMarketModule>(HH_InAppsController.Instance.marketModule);
 
 		Play.Do("click btn_play", "wait 1", "click Pack_CE", "wait 1");

@@ -7,7 +7,7 @@ public class UiRulesTests : GameTest
 	public void AStateChangeWaitsForTheAnimatingWindowsToEnd()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		HH_UIController ui = HH_UIController.Instance;
 		ui.CurrentState = HH_UIScreenState.AccountsPopUp;
 		ui.CurrentState = HH_UIScreenState.InfoPopUp;
@@ -24,7 +24,7 @@ public class UiRulesTests : GameTest
 	public void APopupFinishesTrueOnlyThroughItsConfirmButton()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		bool? result = null;
 		HH_UIController.Instance.ShowPopUp(HH_UIScreenState.InfoPopUp).OnFinish += success => result = success;
 		Play.Do("wait 1", "click btn_info_ok", "wait 1");
@@ -43,7 +43,7 @@ public class UiRulesTests : GameTest
 	public void APackIsBoughtWithTheGameInTheProfileOrInTheStore()
 	{
 		Play.Start();
-		Play.NewProfile("Ann");
+		Play.NewProfile();
 		HH_UILocationPack[] packs = HH_UILevelSelect.Packs;
 		Assert.True(packs[0].Bought);
 		Assert.False(packs[1].Bought);
