@@ -29,6 +29,12 @@ public static class GameScene
 			typeof(HH_TutorialController), typeof(HH_PauseController), typeof(HH_TimeController), typeof(HH_UITaskVisualizer));
 		controllers.GetComponent<HH_PauseController>().pauseButtons = new[] { Find(ui, "HUD/btn_pause").GetComponent<tk2dButton>() };
 		controllers.GetComponent<HH_TimeController>().timeLabel = Find(ui, "HUD/Time").GetComponent<HH_UILabel>();
+		// The nurse's task queue on the HUD: one slot a queued task, shown in queue order.
+		HH_UITaskVisualizer tasks = controllers.GetComponent<HH_UITaskVisualizer>();
+		Transform queue = Scenes.Object("Tasks", Find(ui, "HUD")).transform;
+		tasks.slots = new GameObject[HH_Constants.MaximumActionQueueSize];
+		for (int i = 0; i < tasks.slots.Length; i++)
+			tasks.slots[i] = State("task_" + (i + 1), queue);
 
 		HH_InAppsController inApps = Scenes.Object("HH_InAppsController", null, typeof(HH_InAppsController)).GetComponent<HH_InAppsController>();
 		inApps.inAppsInfo = ScriptableObject.CreateInstance<HH_InAppsInfo>();
@@ -58,6 +64,9 @@ public static class GameScene
 		Button("btn_restore", Scenes.Object("A_Left_Buttons", menu.transform).transform, -20).ButtonPressedEvent += source => HH_InAppsController.Instance.RestoreTransactions(source);
 		Button("btn_wallpaper", menu.transform, -20, typeof(HH_Wallpaper)).GetComponent<HH_Wallpaper>().scrollBar = Scenes.Object("wallpapers", menu.transform, typeof(tk2dUIScrollbar)).GetComponent<tk2dUIScrollbar>();
 		Navigator(menu, null, null);
+		// The game's logo, one for each edition: the one that is not this edition's hides itself.
+		Scenes.Object("logo", menu.transform, typeof(SwapLogoInCollectors)).GetComponent<SwapLogoInCollectors>().Collectors = false;
+		Scenes.Object("logo_collectors", menu.transform, typeof(SwapLogoInCollectors)).GetComponent<SwapLogoInCollectors>().Collectors = true;
 
 		Map(t);
 
@@ -207,7 +216,7 @@ public static class GameScene
 		GameObject hud = Window("Zuma_HUD", t);
 		Label("points", hud.transform);
 		GameObject tutorial = Window("ZumaTutorial", t);
-		Button("btn_zuma_tutorial_ok", tutorial.transform, -20).ButtonPressedEvent += source => ZumaController.instance.TutorialShown();
+		Button("btn_zuma_tutorial_ok", tutorial.transform, -20, typeof(HH_UIZumaTutorialPlayButton));
 		GameObject end = Window("ZumaLevelEnd", t, false, typeof(HH_UIZumaLevelEnd));
 		HH_UIZumaLevelEnd results = end.GetComponent<HH_UIZumaLevelEnd>();
 		Scenes.Set(results, "TimeLabel", Label("Time", end.transform, typeof(HH_UILabel)).GetComponent<HH_UILabel>());

@@ -62,12 +62,13 @@ public static class LocationScene
 		patients.verticalHealthPrefab = EngineDriver.CreatePrefab("VerticalHealth", go =>
 			Scenes.Object("Bar", go.transform, typeof(tk2dSlicedSprite)).GetComponent<tk2dSlicedSprite>().dimensions = new Vector2(8, 60));
 		patients.bedCleaningFXPrefab = EngineDriver.CreatePrefab("BedCleaningFX", go => { });
+		patients.infectionEffectPrefab = EngineDriver.CreatePrefab("InfectionEffect", go => { });
 
 		HH_DiseaseController diseases = Scenes.Object("Diseases", location, typeof(HH_DiseaseController)).GetComponent<HH_DiseaseController>();
 		diseases.UnknownDiseaseSpriteName = "disease_unknown";
 		diseases.Diseases = new[] {
 			new HH_Disease { ID = "au_cold", spriteName = "disease_therapist_cold", Damage = 1f },
-			new HH_Disease { ID = "au_fracture", spriteName = "disease_surgeon_fracture", Damage = 1.5f }
+			new HH_Disease { ID = "au_fracture", spriteName = "disease_surgeon_fracture", Damage = 1.5f, IsInfectious = true }
 		};
 
 		HH_DoctorController doctors = Scenes.Object("Doctors", location, typeof(HH_DoctorController)).GetComponent<HH_DoctorController>();
@@ -131,11 +132,14 @@ public static class LocationScene
 
 		HH_Tutorial tutorial = Scenes.Object("Tutorial_au_1", location, typeof(HH_Tutorial)).GetComponent<HH_Tutorial>();
 		tutorial.ID = "au_1";
-		Inactive("TutorialInfo_au_1", tutorial.transform, typeof(HH_TutorialItemInfoClick)).transform.position = new Vector3(0, 250, -100);
+		GameObject info = Inactive("TutorialInfo_au_1", tutorial.transform, typeof(HH_TutorialItemInfoClick), typeof(tutorial_find_outline));
+		info.transform.position = new Vector3(0, 250, -100);
+		info.GetComponent<HH_TutorialItemInfoClick>().outlines = new[] { Scenes.Object("Outline", info.transform) };
+		info.GetComponent<tutorial_find_outline>().direction = "Bed";
 
 		GameObject upgrades = Inactive("Upgrades", location);
 		Upgrade("BedUpgrade", upgrades.transform, 0, "Australia/Beds.xml", new Vector3(-200, 250, -300)).tag = "BedUpgrade";
-		Upgrade("NurseUpgrade", upgrades.transform, 1, "Australia/Nurse.xml", new Vector3(200, 250, -300));
+		Scenes.Set(Upgrade("NurseUpgrade", upgrades.transform, 1, "Australia/Nurse.xml", new Vector3(200, 250, -300)).AddComponent<HH_UIUpgradeLevelDisableCrutch>(), "levelNumber", 2);
 	}
 
 	/// <summary>The location's cutscene: it plays its length (or until a click) and ends.</summary>

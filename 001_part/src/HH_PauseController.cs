@@ -66,7 +66,9 @@ public class HH_PauseController : MonoBehaviour
 
 		paused = false;
 		Time.timeScale = timeScaleBeforePause;
-		HH_GameController.Instance.Unpause();
+		// A tutorial's stop of the game clock outlasts the pause.
+		if (stateBeforePause != GameState.Tutorial)
+			HH_GameController.Instance.Unpause();
 		// A level left from the pause keeps the state it was given.
 		if (HH_GameController.Instance.State == GameState.Pause)
 			HH_GameController.Instance.State = stateBeforePause;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -101,7 +102,7 @@ public class HH_Profile : ScriptableObject
 	/// </summary>
 	public bool GetLocationNoLostPatients(int location)
 	{
-		return Array.TrueForAll(LocationSaveDatas[location].LostPatients, lost => lost == 0);
+		return LocationSaveDatas[location].LostPatients.Take(HH_UILevelSelect.Instance.Locations[location].levelsNumber).All(lost => lost == 0);
 	}
 
 	/// <summary>
@@ -109,7 +110,7 @@ public class HH_Profile : ScriptableObject
 	/// </summary>
 	public bool IsMinigameUnlocked(int location)
 	{
-		return Array.TrueForAll(LocationSaveDatas[location].Scores, score => score != -1);
+		return LocationSaveDatas[location].Scores.Take(HH_UILevelSelect.Instance.Locations[location].levelsNumber).All(score => score != -1);
 	}
 
 	public bool GetMinigameTutorial(int level) { return (minigameTutorials & (1 << level)) != 0; }

@@ -41,6 +41,10 @@ public class HH_TutorialItem : MonoBehaviour
 	{
 		gameObject.SetActive(false);
 		shownItem = null;
+		foreach (GameObject outline in outlines)
+		{
+			outline.SetActive(false);
+		}
 		foreach (KeyValuePair<tk2dBaseSprite, Color> sprite in dimmed)
 		{
 			if (sprite.Key)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A step that only informs: the game's objects take no input while it is shown, and a click ends
-/// it once it has been shown for tutorialClickToContinueTimeOffset seconds.
+/// it once it has been shown for tutorialClickToContinueTimeOffset seconds, unless the game is paused.
 /// </summary>
 public class HH_TutorialItemInfoClick : HH_TutorialItem
 {
@@ -25,7 +25,8 @@ public class HH_TutorialItemInfoClick : HH_TutorialItem
 
 	void Update()
 	{
-		if (Time.realtimeSinceStartup - shownTime >= HH_Constants.tutorialClickToContinueTimeOffset && AInput.Down())
+		if (Time.realtimeSinceStartup - shownTime >= HH_Constants.tutorialClickToContinueTimeOffset && AInput.Down()
+			&& HH_GameController.Instance.State != GameState.Pause)
 		{
 			tutorial.NextItem();
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -47,6 +48,16 @@ public static class Play
 		EngineDriver.Reset();
 	}
 
+	/// <summary>Starts a run from the logos and gives the commands of a commands file, but screen and quit.</summary>
+	public static string[] Job(string file)
+	{
+		ResetStatics();
+		Scenes.RegisterAll();
+		EngineDriver.LoadScene(Scenes.First);
+		return System.IO.File.ReadAllLines(System.IO.Path.Combine(AppContext.BaseDirectory, file)).Select(l => l.Trim())
+			.Where(l => l.Length > 0 && !l.StartsWith("#") && l != "screen" && l != "quit").ToArray();
+	}
+
 	public static void Do(params string[] commands)
 	{
 		foreach (string command in commands)
@@ -89,6 +100,7 @@ public class GameJobsTests : GameTest
 		Play.Do("click btn_accounts_back", "wait 1", "key Escape", "wait 1");
 		Assert.Equal(HH_UIScreenState.MainMenu, HH_UIController.Instance.CurrentState);
 		Assert.True(Play.Active("HH_UIController/MainMenu/btn_play"));
+		Assert.True(Play.Active("MainMenu/logo") && !Play.Active("MainMenu/logo_collectors"));
 	}
 
 	[Fact]
@@ -136,11 +148,18 @@ public class GameJobsTests : GameTest
 	}
 
 	[Fact]
-	public void ALevelPausesWithItsClockStoppedAndResumesWithEscape()
+	public void ALevelPausesWithItsClockStoppedAndResumesWithEscapeAndAPauseDuringTheTutorialKeepsTheTutorialsStop()
 	{
 		Play.Start();
 		Play.NewProfile();
-		Play.Do("click btn_play", "wait 1", "click Level_1", "wait 8", "click btn_continue", "wait 5", "click btn_pause", "wait 1");
+		Play.Do("click btn_play", "wait 1", "click Level_1", "wait 8", "click btn_continue", "wait 3");
+		float tutorialTime = HH_GameController.Instance.GameTime;
+		Play.Do("key Escape", "wait 1", "click btn_resume", "wait 3");
+		Assert.Equal(tutorialTime, HH_GameController.Instance.GameTime);
+		Assert.Equal(GameState.Tutorial, HH_GameController.Instance.State);
+		Assert.True(Play.Active("Tutorial_au_1/TutorialInfo_au_1"));
+
+		Play.Do("click TutorialInfo_au_1", "wait 1", "click btn_pause", "wait 1");
 		Assert.True(Play.Active("Pause/btn_resume"));
 		float gameTime = HH_GameController.Instance.GameTime;
 		Play.Do("wait 3");

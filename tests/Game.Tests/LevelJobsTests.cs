@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -30,9 +29,11 @@ public class LevelJobsTests : GameTest
 		Play.Do("click btn_continue", "wait 2");
 		Assert.True(Play.Active("Tutorial_au_1/TutorialInfo_au_1"));
 		Assert.Equal(GameState.Tutorial, HH_GameController.Instance.State);
+		Assert.True(Play.Active("Bed/Outline"));
 
 		Play.Do("click TutorialInfo_au_1", "wait 7", "drag Patient(Clone) Seat1", "wait 1");
 		Assert.Equal("Seat1", FirstPatient().CurrentPatientReceiver.name);
+		Assert.False(Play.Active("Bed/Outline"));
 		Play.Do("drag Patient(Clone) Bed", "click DoctorButton", "wait 3");
 		HH_Bed bed = GameObject.Find("Bed").GetComponent<HH_Bed>();
 		Assert.Equal(HH_Bed.BedState.Order, bed.state);
@@ -48,7 +49,10 @@ public class LevelJobsTests : GameTest
 		Assert.Contains("trash", HH_Nurse.Instance.GetItemsInInventory());
 		Play.Do("click Garbage", "wait 8");
 		Assert.Empty(HH_Nurse.Instance.GetItemsInInventory());
-		Play.Do("drag Patient(Clone) Bed", "click DoctorButton", "wait 3", "click Warehouse", "wait 3", "click Bed", "wait 16");
+		Play.Do("drag Patient(Clone) Bed", "click DoctorButton", "wait 3", "click Warehouse", "click Bed");
+		Assert.True(Play.Active("HUD/Tasks/task_1") && Play.Active("HUD/Tasks/task_2") && !Play.Active("HUD/Tasks/task_3"));
+		Play.Do("wait 16");
+		Assert.False(Play.Active("HUD/Tasks/task_1"));
 		Assert.Equal("Level 1 passed", Play.Text("LevelEnd/LevelNumber"));
 		Assert.Equal(3, HH_PointsController.Instance.CuredPatients);
 		Assert.Equal(HH_PointsController.Instance.Points, Profile.GetScore(0, 0));
@@ -83,11 +87,7 @@ public class LevelJobsTests : GameTest
 	[Fact]
 	public void AnUpgradeBoughtWithTheCoinsEarnedRaisesWhatTheBedBringsInTheNextLevel()
 	{
-		Play.ResetStatics();
-		Scenes.RegisterAll();
-		EngineDriver.LoadScene(Scenes.First);
-		string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "job-upgrade.txt"))
-			.Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#") && l != "screen" && l != "quit").ToArray();
+		string[] lines = Play.Job("job-upgrade.txt");
 		int shop = Array.IndexOf(lines, "click BedUpgrade");
 		Play.Do(lines.Take(shop).ToArray());
 		Assert.True(Profile.IsCanBuyFirstUpgrade);

@@ -42,7 +42,10 @@ public class LevelRulesTests : GameTest
 		Play.Start();
 		Play.NewProfile();
 		HH_GameController.Instance.LoadLevel("Australia", 2);
-		Play.Do("wait 7", "click btn_continue", "wait 1.5");
+		Play.Do("wait 7");
+		// The infection machine's damage is left out here: it would empty the line before it fills.
+		HH_InfectionMachine.Instance.Damage = 0;
+		Play.Do("click btn_continue", "wait 1.5");
 		Assert.Equal(0, Patients());
 		Play.Do("wait 1");
 		Assert.Equal(1, Patients());
@@ -62,6 +65,26 @@ public class LevelRulesTests : GameTest
 	}
 
 	[Fact]
+	public void AnInfectiousPatientAddsTheInfectionMachinesDamageToWhatAWaitingPatientLoses()
+	{
+		Play.Start();
+		Play.NewProfile();
+		HH_GameController.Instance.LoadLevel("Australia", 2);
+		Play.Do("wait 7", "click btn_continue", "wait 2", "click TutorialInfo_au_1", "wait 8");
+		HH_Patient cold = GameObject.Find("Patients/Patient(Clone)").GetComponent<HH_Patient>();
+		float hp = cold.HP;
+		Play.Do("wait 1");
+		float alone = hp - cold.HP;
+		Assert.Equal(0, HH_InfectionMachine.Instance.InfectiousPatients);
+
+		Play.Do("wait 9");
+		Assert.Equal(1, HH_InfectionMachine.Instance.InfectiousPatients);
+		hp = cold.HP;
+		Play.Do("wait 1");
+		Assert.Equal(2 * alone, hp - cold.HP, 3);
+	}
+
+	[Fact]
 	public void OpeningAnUpgradePreviewsItsNextLevelAndClosingItGoesBack()
 	{
 		Play.Start();
@@ -71,6 +94,7 @@ public class LevelRulesTests : GameTest
 		HH_GameController.Instance.LoadLevel("Australia", 2);
 		Play.Do("wait 7", "click btn_continue", "wait 1");
 		Assert.Equal(HH_UIScreenState.UpgradeScreen, HH_UIController.Instance.CurrentState);
+		Assert.True(Play.Active("Upgrades/BedUpgrade") && !Play.Active("Upgrades/NurseUpgrade"));
 		HH_Bed bed = GameObject.Find("Bed").GetComponent<HH_Bed>();
 		Assert.Equal(10, bed.Price);
 		Assert.False(HH_GlobalModifiers.Instance.SelfCleaningBeds);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -22,23 +23,16 @@ public class MiniGameJobTests : GameTest
 		return chain[0];
 	}
 
-	static void OpenFromMap()
-	{
-		Play.Do("click btn_play", "wait 1", "click btn_minigame", "wait 2");
-	}
-
 	[Fact]
-	public void TheMiniGameFromTheMapTeachesOnceRollsBallsAndPaysItsPointsIntoTheBalance()
+	public void TheMiniGameOpensFromTheMapOnceTheLevelsArePassedTeachesOnceAndPaysItsPointsIntoTheBalance()
 	{
-		Play.Start();
-		Play.NewProfile();
-		for (int level = 0; level < HH_Profile.LevelsCount; level++)
-			HH_ProfileController.Instance.CurrentProfile.SetScore(0, level, 100);
-		HH_ProfileController.Instance.Save();
-		Play.Quit();
-		Play.Start();
-		OpenFromMap();
+		string[] lines = Play.Job("job-minigame.txt");
+		int map = Array.IndexOf(lines, "click btn_minigame");
+		Play.Do(lines.Take(map).ToArray());
+		Assert.False(Play.Active("btn_minigame/mini game_non_activ"));
+		Play.Do("click btn_minigame", "wait 2");
 		Assert.True(Play.Active("ZumaTutorial/btn_zuma_tutorial_ok"));
+		int balance = HH_ProfileController.Instance.CurrentProfile.Balance;
 
 		Play.Do("click btn_zuma_tutorial_ok", "wait 3");
 		Assert.True(Play.Active("Zuma_HUD"));
@@ -59,10 +53,10 @@ public class MiniGameJobTests : GameTest
 
 		Play.Do("wait 5");
 		Assert.Equal(points.ToString(), Play.Text("ZumaLevelEnd/Obtained"));
-		Assert.Equal(points.ToString(), Play.Text("ZumaLevelEnd/Balance"));
+		Assert.Equal((balance + points).ToString(), Play.Text("ZumaLevelEnd/Balance"));
 		Play.Do("click btn_zuma_continue", "wait 1");
 		Assert.Null(GameObject.FindGameObjectWithTag("Zuma"));
-		Assert.Equal(points, HH_ProfileController.Instance.CurrentProfile.Balance);
+		Assert.Equal(balance + points, HH_ProfileController.Instance.CurrentProfile.Balance);
 
 		Play.Do("click btn_minigame", "wait 2");
 		Assert.False(Play.Active("ZumaTutorial"));
