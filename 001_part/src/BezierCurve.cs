@@ -236,17 +236,22 @@ public class BezierCurve : MonoBehaviour
 		for (int i = 0; i < (_points.Length - 1); i++)
 		{
 			Segments[i] = new BezierCurveSegment(_points[i], _points[i + 1]);
-			Segments[i].lengthPrecission = 200;
+			Segments[i].lengthPrecission = Precision;
 			Segments[i].Recalculate();
+			Segments[i].beforeLen = _length;
 			_length += Segments[i].length;
+			Segments[i].fullLen = _length;
 			Segments[i].DrawSegmentGizmo(GizmoSubdivision);
 		}
 		if (IsClosed)
 		{
 			int last = _points.Length - 1;
 			Segments[last] = new BezierCurveSegment(_points[last], _points[0]);
+			Segments[last].lengthPrecission = Precision;
 			Segments[last].Recalculate();
+			Segments[last].beforeLen = _length;
 			_length += Segments[last].length;
+			Segments[last].fullLen = _length;
 			Segments[last].DrawSegmentGizmo(GizmoSubdivision);
 		}
 		

@@ -9,6 +9,7 @@ using System.Threading;
 public class HH_OtherThread
 {
     private static HH_OtherThread instance;
+    private static readonly object instanceLock = new object();
     Thread myThread;
     private int sleepTime = 100;
     private Queue<Action> tasks = new Queue<Action>();
@@ -18,8 +19,10 @@ public class HH_OtherThread
     /// </summary>
     public HH_OtherThread()
     {
-        // Each constructed instance starts its own worker thread.
+        // Each constructed instance starts its own worker thread, in the background so that it does
+        // not keep the process alive.
         this.myThread = new Thread(Main);
+        myThread.IsBackground = true;
         myThread.Start();
     }
 
@@ -30,11 +33,14 @@ public class HH_OtherThread
     {
         get
         {
-            if (instance == null)
+            lock (instanceLock)
             {
-                instance = new HH_OtherThread();
+                if (instance == null)
+                {
+                    instance = new HH_OtherThread();
+                }
+                return instance;
             }
-            return instance;
         }
     }
 
@@ -66,8 +72,16 @@ public class HH_OtherThread
             else
             {
                 // The action runs outside the lock, so Enqueue callers are not blocked while it
-                // runs. Jobs run one at a time, in queue order.
-                currrentAction();
+                // runs. Jobs run one at a time, in queue order; a job that throws is logged and the
+                // next one still runs.
+                try
+                {
+                    currrentAction();
+                }
+                catch (Exception e)
+                {
+                    UnityEngine.Debug.LogException(e);
+                }
             }
         }
     }
@@ -103,6 +117,7 @@ public class HH_OtherThread
         if (instance != null)
         {
             instance.Release();
+            instance = null;
         }
 
     }

@@ -154,8 +154,8 @@ public class HH_SaveDataContainer
         for (int i = 1; i < data.Length; i++)
         {
             char c = data[i];
-            // The last character closes the final value, since the text does not end with a
-            // separator.
+            // The last character closes the final value; it is a '²' when the string section is
+            // empty.
             if (c == '■' || c == '²' || i == data.Length-1)
             {
                 if (c == '²')
@@ -167,9 +167,9 @@ public class HH_SaveDataContainer
                 {
                     if (key != string.Empty)
                     {
-                        // The last character is not yet in value, so it is appended here before
-                        // storing.
-                        if (i == data.Length-1)
+                        // A last character other than '²' is not yet in value, so it is appended
+                        // here before storing.
+                        if (i == data.Length-1 && c != '²')
                             value += c;                     
 
                         switch (state)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -66,7 +67,7 @@ public static class XmlHelper
 		string stringParam = XmlHelper.GetStringParam(parentNode, paramName);
 		float result;
 		// A missing or unparsable value gives 0.
-		bool flag = float.TryParse(stringParam, out result);
+		bool flag = float.TryParse(stringParam, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result);
 		return result;
 	}
 

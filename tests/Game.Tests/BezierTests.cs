@@ -1,3 +1,4 @@
+using System.Reflection;
 using Antares;
 using UnityEngine;
 using Xunit;
@@ -35,5 +36,20 @@ public class BezierTests : GameTest
 		Vector3 p = curve.GetInterpolatedPoint(125f);
 		Assert.Equal(100f, p.x, 0);
 		Assert.Equal(25f, p.y, 0);
+	}
+
+	[Fact]
+	public void TheEditorsGizmoDrawLeavesTheCurveAsInitBuiltIt()
+	{
+		BezierCurve curve = Curve(new Vector3(0, 0, 0), new Vector3(100, 0, 0), new Vector3(100, 50, 0));
+		curve.GetComponentsInChildren<BezierTriple>()[1].forwardPoint = new Vector3(30, 0, 0);
+		curve.Init();
+		float length = curve.Length;
+		Vector3 p = curve.GetInterpolatedPoint(125f);
+
+		typeof(BezierCurve).GetMethod("OnDrawGizmos", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(curve, null);
+
+		Assert.Equal(length, curve.Length);
+		Assert.Equal(p, curve.GetInterpolatedPoint(125f));
 	}
 }

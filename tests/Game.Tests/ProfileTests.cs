@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -91,6 +92,20 @@ public class ProfileTests : GameTest
 			AdSystemBridge.OnPointsReceivedFunction -= listener;
 		}
 	}
+
+	[Fact]
+	public void TheSaveWorkerRunsJobsAfterAReleaseAndAfterAJobThatThrows()
+	{
+		HH_OtherThread.Instance.Enqueue(() => { });
+		HH_OtherThread.ReleaseInstance();
+		ManualResetEvent done = new ManualResetEvent(false);
+
+		HH_OtherThread.Instance.Enqueue(() => { throw new IOException("disk full"); });
+		HH_OtherThread.Instance.Enqueue(() => done.Set());
+
+		Assert.True(done.WaitOne(2000));
+		HH_OtherThread.ReleaseInstance();
+	}
 }
 
 public class SaveDataContainerTests : GameTest
@@ -117,6 +132,17 @@ public class SaveDataContainerTests : GameTest
 		Assert.Equal(7, read.IntDataEntries["Coins"]);
 		Assert.Equal(0.5f, read.FloatDataEntries["Volume"]);
 		Assert.Equal("Ann Lee", read.StringDataEntries["Name"]);
+	}
+
+	[Fact]
+	public void AContainerWithNoStringsReadsBackItsLastFloat()
+	{
+		File.WriteAllText(File0, string.Empty);
+		HH_SaveDataContainer c = Container(7, "Ann");
+		c.StringDataEntries.Clear();
+		c.SaveAndEncrypt(File0);
+
+		Assert.Equal(0.5f, HH_SaveDataContainer.LoadAndDecrypt(File0).FloatDataEntries["Volume"]);
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using Xunit;
 
@@ -33,5 +34,22 @@ public class XmlHelperTests
 		Assert.NotNull(root.FindNodeWithAttribute("pack", "code", "P1"));
 		Assert.Null(root.FindNodeWithAttribute("pack", "code", "P2"));
 		Assert.Null(root.FindNode("other"));
+	}
+
+	[Fact]
+	public void AFloatIsReadTheSameUnderACommaDecimalCulture()
+	{
+		XmlDocument doc = new XmlDocument();
+		doc.LoadXml("<level><speed value=\"1.5\"/></level>");
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(1.5f, XmlHelper.GetFloatParam(doc.DocumentElement, "speed"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }
