@@ -31,6 +31,8 @@ public class GoogleMarketModule : MarketModule {
 	void Unsubscribe()
 	{
 		OnUserNotSignedIn -= SignInGoogle;
+		GoogleIABManager.billingSupportedEvent -= onInitDone;
+		GoogleIABManager.billingNotSupportedEvent -= onInitFailed;
 		HH_InApps current = currentPlatform;
 		if (current != null && AdSystemBridge.instance)
 		{
@@ -47,7 +49,7 @@ public class GoogleMarketModule : MarketModule {
 		}
 		set
 		{
-			if (!internetConnectionLost && !isRecallingToMarket && State == HH_InAppsController.InAppControllerState.Ready)
+			if (value == null || (!internetConnectionLost && !isRecallingToMarket && State == HH_InAppsController.InAppControllerState.Ready))
 			{
 				base.OnPurchased = value;
 			}
@@ -560,7 +562,7 @@ public class GoogleMarketModule : MarketModule {
 				}
 				else
 				{
-					StartCoroutine(AsyncErrorFixCoroutine(lastPurchasingProductCached.productId));
+					StartCoroutine(AsyncErrorFixCoroutine(lastPurchasingProductCached != null ? lastPurchasingProductCached.productId : productId));
 				}				
 				return;
 			}

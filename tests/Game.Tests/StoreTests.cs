@@ -9,6 +9,35 @@ public class StoreTests : GameTest
 		return (HH_InAppsMarketErrorCodes)(int)typeof(GoogleMarketModule).GetMethod("ParseErrorMessage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { error });
 	}
 
+	static void Answer(GoogleMarketModule module, string productId, bool result, string error)
+	{
+		typeof(GoogleMarketModule).GetMethod("ProcessResponse", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { productId, result, error, 0 });
+	}
+
+	[Fact]
+	public void APaidPurchaseGrantsOnceWhenTheStoreAnswersAgain()
+	{
+		Play.Start();
+		GoogleMarketModule google = (GoogleMarketModule)HH_InAppsController.Instance.marketModule;
+		int granted = 0;
+		HH_InAppsController.Instance.PurchaseConsumable(HH_InAppsProductType.hc_buy_collectors, (product, id) => granted++);
+		Answer(google, "hc_buy_collectors", true, null);
+		Answer(google, "hc_buy_collectors", true, null);
+		Assert.Equal(1, granted);
+	}
+
+	[Fact]
+	public void AnAsyncErrorOnARestoringConsumptionRetriesIt()
+	{
+		Play.Start();
+		GoogleMarketModule google = (GoogleMarketModule)HH_InAppsController.Instance.marketModule;
+		string error = null;
+		google.OnPurchaseUnknownError += text => error = text;
+		Answer(google, "hc_buy_collectors", false, "Can't start async operation (consume) because another async operation(refresh inventory) is in progress.");
+		Play.Do("wait 1");
+		Assert.Equal("Error consuming hc_buy_collectors (response: 8:Item not owned)", error);
+	}
+
 	[Fact]
 	public void AnErrorTextFromTheStoreGivesItsResponseCode()
 	{
