@@ -102,11 +102,12 @@ public class HH_UIZumaLevelEnd : MonoBehaviour {
 	}
 	
 	void OnDisable () {
+		CancelInvoke();
 	}
 	
 	/// <summary>
 	/// Chain of Invokes: ShowNext, then OnBasicCountingEnd after another counter duration, then
-	/// CountBalance after obtainedFxDelay.
+	/// CountBalance after obtainedFxDelay, then ShowAchievements once the balance has counted.
 	/// </summary>
 	void ShowNext () {
 		Invoke("OnBasicCountingEnd", counter.GetTotalTime());
@@ -122,6 +123,7 @@ public class HH_UIZumaLevelEnd : MonoBehaviour {
 		balance.Points = HH_PointsController.Instance.Balance;
 		balance.PlayRange(HH_PointsController.Instance.Balance, HH_PointsController.Instance.OldBalance);
 		HH_AudioController.Play("counting_points");
+		Invoke("ShowAchievements", balance.GetTotalTime());
 	}
 
 	void ShowAchievements () {
@@ -150,9 +152,7 @@ public class HH_UIZumaLevelEnd : MonoBehaviour {
 		HH_UIController.Instance.SkipAnimations();
 		balance.Points = HH_ProfileController.Instance.CurrentProfile.Balance;
 		balance.Stop(false);
-		// ShowAchievements set finished, but it is cleared again so that done alone marks the
-		// skipped state.
-		finished = false;
+		// ShowAchievements set finished; done marks the skipped state.
 		done = true;
 	}
 

@@ -19,8 +19,9 @@ public class HH_ZumaLevelButton : MapElement
 	
 	void Start()
 	{
-		// Throws if the child named "mini game_non_activ" is missing.
+		// Throws if the child named "mini game_non_activ" or "mini game_activ" is missing.
 		inactiveButton = transform.Find("mini game_non_activ").gameObject;
+		activeButton = transform.Find("mini game_activ").gameObject;
 		Refresh();
 	}
 	

@@ -354,6 +354,11 @@ public class ZumaController : MonoBehaviour
 
     void DeactivateSlowMotionEffect()
     {
+        // Without an effect prefab nothing was queued.
+        if (slowMoEffects.Count == 0)
+        {
+            return;
+        }
         var effect = slowMoEffects.Dequeue();
         effect.SetActive(false);
         Destroy(effect);
@@ -416,8 +421,9 @@ public class ZumaController : MonoBehaviour
 
         StopAllCoroutines();
         CancelInvoke();
-        // Drains every queued effect so none outlive the controller; each call removes exactly one
-        // effect.
+        // Drains every queued effect so none outlive the controller; each call removes at most one
+        // effect. The switch-off must not be blocked by an activation in this frame.
+        slowMotionUsedInThisFrame = false;
         while (slowMotion)
         {
             DeactivateSlowMotion();
@@ -873,8 +879,9 @@ public class ZumaController : MonoBehaviour
         }
         // Removal walks back from the furthest pair and stops at the first unflagged one, so only
         // a contiguous tail is removed.
-        for (LinkedListNode<ZumaBallPair> item = balls.Last; item != null; item = item.Previous)
+        for (LinkedListNode<ZumaBallPair> item = balls.Last, previous; item != null; item = previous)
         {
+            previous = item.Previous;
             if (item.Value.destroyNextStep)
             {
 

@@ -90,4 +90,69 @@ public class MiniGameJobTests : GameTest
 		Assert.Equal(3, nearest.Type);
 		Assert.Equal(aimedType, aimed.Type);
 	}
+
+	[Fact]
+	public void TheMiniGameButtonShowsItsActiveVisualWhenTheMapOpensWithTheMiniGameUnlocked()
+	{
+		Play.Start();
+		Play.NewProfile();
+		for (int level = 0; level < HH_UILevelSelect.Instance.Locations[0].levelsNumber; level++)
+			HH_ProfileController.Instance.CurrentProfile.SetScore(0, level, 100);
+		HH_ProfileController.Instance.Save();
+		Play.Quit();
+
+		Play.ResetStatics();
+		Scenes.RegisterAll();
+		EngineDriver.RegisterScene("Game", () =>
+		{
+			GameScene.Build();
+			// The button's active visual, hidden until the button shows it.
+			Scenes.Object("mini game_activ", GameObject.Find("HH_UIController").transform.Find("LevelSelectPopUp/btn_minigame")).SetActive(false);
+		});
+		EngineDriver.LoadScene("Game");
+		Play.Do("wait 1", "click btn_play", "wait 1");
+
+		Assert.True(Play.Active("btn_minigame/mini game_activ"));
+		Assert.False(Play.Active("btn_minigame/mini game_non_activ"));
+	}
+
+	[Fact]
+	public void TheResultsScreenStopsDelayingOnceSkippedOrOnceItsCountingEnds()
+	{
+		Play.Start();
+		Play.NewProfile();
+		for (int game = 0; game < 2; game++)
+		{
+			HH_GameController.Instance.StartZumaGame();
+			Play.Do("wait 2", "click btn_zuma_tutorial_ok");
+			// No shots: the balls reach the path's end and the game is lost.
+			for (int second = 0; second < 60 && !Play.Active("ZumaLevelEnd"); second++)
+				EngineDriver.Run(1f);
+			// The continue button is also the screen's skip button.
+			if (game == 0)
+				Play.Do("click btn_zuma_continue");
+			else
+				EngineDriver.Run(10f);
+			Assert.False(HH_UIZumaLevelEnd.Instance.ShouldDelay());
+			Play.Do("wait 1");
+		}
+	}
+
+	[Fact]
+	public void SlowMotionEndsAfterItsTimeWithoutAnEffectPrefab()
+	{
+		Play.Start();
+		EngineDriver.RegisterScene("Zuma", () =>
+		{
+			ZumaScene.Build();
+			GameObject.Find("Zuma/Controller").GetComponent<ZumaController>().SlowMotionEffect = null;
+		});
+		HH_GameController.Instance.StartZumaGame();
+		Play.Do("wait 2", "click btn_zuma_tutorial_ok", "wait 4");
+
+		Zuma.slowMotion = true;
+		EngineDriver.Run(Zuma.SlowMotionTime + 1f);
+
+		Assert.False(Zuma.slowMotion);
+	}
 }
