@@ -314,7 +314,12 @@ public class HH_ProfileController : MonoBehaviour
                     localizable.enabled = false;
             }
             else
+            {
                 str = HH_LocalizationController.Get(createProfileLocalizationId);
+                HH_LocalizableText localizable = label.GetComponent<HH_LocalizableText>();
+                if (localizable)
+                    localizable.enabled = true;
+            }
 
             HH_UICurrentProfileToText.SetText(str, label, profileNameBounds);
         }

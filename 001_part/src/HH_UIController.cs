@@ -98,8 +98,7 @@ public class HH_UIController : MonoBehaviour
 		else if (IsWaitingOffer) {
 			if (Mathf.Abs(HH_ProfileController.Instance.CurrentProfile.congratulationsAShowState) == 1)
 				CallWaitingOffer(HH_UIScreenState.OfferCongratulationsAPopUp);
-
-			if (Mathf.Abs(HH_ProfileController.Instance.CurrentProfile.congratulationsBShowState) == 1)
+			else if (Mathf.Abs(HH_ProfileController.Instance.CurrentProfile.congratulationsBShowState) == 1)
 				CallWaitingOffer(HH_UIScreenState.OfferCongratulationsBPopUp);
 
 			IsWaitingOffer = false;

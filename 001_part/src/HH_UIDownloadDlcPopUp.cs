@@ -20,17 +20,17 @@ public class HH_UIDownloadDlcPopUp : MonoBehaviour {
 	/// Static so Show can set the container before the popup object is enabled.
 	/// </summary>
 	private static DlcStateContainer dlcContainer = null;
-	private static float startY;
+	private static float startY = -1;
     public static void Show(DlcStateContainer container, float startY = -1) {
         dlcContainer = container;
-		if (startY < 0) {
+		if (startY >= 0) {
 			HH_UIDownloadDlcPopUp.startY = startY;
 		}
         HH_UIController.Instance.CurrentState = HH_UIScreenState.DownloadDLCPopUp;
     }
 	
 	void OnEnable () {
-		if (window && startY < 0) {
+		if (window && startY >= 0) {
 			window.startY = startY;
 		}
 		currentProgress = -1;

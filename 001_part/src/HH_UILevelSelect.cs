@@ -31,6 +31,7 @@ public class HH_UILevelSelect : MonoBehaviour {
 	private void OnDestroy() {
 
 		Instance = null;
+		packs = null;
 
 		//Unsubscribing from event
 		if (HH_ProfileController.Instance) {
@@ -64,8 +65,7 @@ public class HH_UILevelSelect : MonoBehaviour {
 				HH_UIController.Instance.SimulateBackButton();
 				HH_UIController.Instance.StopAnimations();
 			}
-			// Cached once for the process, including inactive children; the static array is not
-			// cleared in OnDestroy.
+			// Cached until the map is destroyed, including inactive children.
 			if (packs == null) {
 				packs = Instance.gameObject.GetComponentsInChildren<HH_UILocationPack>(true);
 			}

@@ -406,10 +406,11 @@ public class HH_UILocation : MapElement
 		// location.
 		if (number >= levelsNumber)
 			return false;		
-		levels[number].Enable();
+		// The level buttons are shared, so only the chosen location's button is enabled.
+		if (Instance == this)
+			levels[number].Enable();
 		
-		// The profile entry goes to CurrentLocation, not to this location's number.
-		HH_ProfileController.Instance.CurrentProfile.UnlockLevel(HH_UILevelSelect.Instance.CurrentLocation, number);
+		HH_ProfileController.Instance.CurrentProfile.UnlockLevel(this.number, number);
 		
 		return true;
 	}
@@ -425,8 +426,7 @@ public class HH_UILocation : MapElement
 
 	public void ReachOnAllLevels(bool starTarget)
 	{
-		// Works on CurrentLocation's profile data but enables this location's level buttons.
-		var location = HH_UILevelSelect.Instance.CurrentLocation;
+		var location = number;
 		for (var i = 0; i < levelsNumber; i++)
 		{
 			HH_ProfileController.Instance.CurrentProfile.UnlockLevel(location, i);
@@ -447,7 +447,8 @@ public class HH_UILocation : MapElement
 			// Score is written as 0 whatever was read above.
 			HH_ProfileController.Instance.CurrentProfile.SetScore(location, i, 0); //so won't get free coins	
 			
-			levels[i].Enable();
+			if (Instance == this)
+				levels[i].Enable();
 		}
 	}
 }

@@ -172,9 +172,10 @@ public class HH_UIUpgrade : MonoBehaviour
 
 	private Vector3 AbsoluteToLocal(Vector3 absolute, Transform parentToLocal)
 	{
-		// Subtracts the parent position then multiplies by its scale, ignoring rotation; e.g.
-		// point (4,2,0), parent at (1,1,0) with scale (2,2,1) gives (6,2,0).
-		return Vector3.Scale(absolute - parentToLocal.position, parentToLocal.localScale);
+		// Subtracts the parent position then divides by its world scale, ignoring rotation; e.g.
+		// point (4,2,0), parent at (1,1,0) with scale (2,2,1) gives (1.5,0.5,0).
+		Vector3 scale = parentToLocal.lossyScale;
+		return Vector3.Scale(absolute - parentToLocal.position, new Vector3(1f / scale.x, 1f / scale.y, 1f / scale.z));
 	}
 
 	private void OnDestroy()

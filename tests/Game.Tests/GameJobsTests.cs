@@ -148,6 +148,31 @@ public class GameJobsTests : GameTest
 	}
 
 	[Fact]
+	public void ALevelUnlockedInAnotherLocationIsSavedThereAndLeavesTheShownButtons()
+	{
+		Play.Start();
+		Play.NewProfile();
+		Play.Do("click btn_play", "wait 1");
+		Assert.True(HH_UILevelSelect.Instance.UnlockLevel(1, 1));
+		Assert.True(HH_ProfileController.Instance.CurrentProfile.IsLevelUnlocked(1, 1));
+		Assert.False(HH_ProfileController.Instance.CurrentProfile.IsLevelUnlocked(0, 1));
+		Assert.True(Play.Active("Level_2/NonActivLvllButton"));
+	}
+
+	[Fact]
+	public void AfterTheGameSceneIsReloadedThePacksUpdateTheNewMap()
+	{
+		Play.Start();
+		Play.NewProfile();
+		HH_UILevelSelect.UpdatePacks();
+		Application.LoadLevel("Game");
+		Play.Do("wait 1");
+		HH_InAppsController.Instance.inAppsInfo.currentPlatform.products[0].PurchasedInStore = true;
+		HH_UILevelSelect.UpdatePacks();
+		Assert.True(HH_ProfileController.Instance.CurrentProfile.IsLocationBought(1));
+	}
+
+	[Fact]
 	public void ALevelPausesWithItsClockStoppedAndResumesWithEscapeAndAPauseDuringTheTutorialKeepsTheTutorialsStop()
 	{
 		Play.Start();
@@ -180,7 +205,10 @@ public class GameJobsTests : GameTest
 		Assert.False(HH_UILevelSelect.Packs[1].Bought);
 		Assert.True(Play.Active("Mexico/locked"));
 
-		HH_UIDownloadDlcPopUp.Show(AdSystemBridge.instance.GetDlc("CE"));
+		Transform download = HH_UIController.Instance.transform.Find("DownloadDLCPopUp");
+		Scenes.Set(download.GetComponent<HH_UIDownloadDlcPopUp>(), "window", download.gameObject.AddComponent<HH_UIWindowScaling>());
+		HH_UIDownloadDlcPopUp.Show(AdSystemBridge.instance.GetDlc("CE"), 40);
+		Assert.Equal(40, download.localPosition.y);
 		Play.Do("wait 1");
 		Assert.Equal(DlcState.None, AdSystemBridge.instance.GetDlc("CE").state);
 		Play.Do("click btn_stop", "wait 1");

@@ -67,4 +67,41 @@ public class UiRulesTests : GameTest
 		Assert.False(HH_UIFreeLevelButton.IsFree(13, false));
 		Assert.False(HH_UIFreeLevelButton.IsFree(14, true));
 	}
+
+	[Fact]
+	public void TwoWaitingCongratulationOffersAreShownOneAtATime()
+	{
+		Play.Start();
+		Play.NewProfile();
+		HH_Profile profile = HH_ProfileController.Instance.CurrentProfile;
+		profile.congratulationsAShowState = 1;
+		profile.congratulationsBShowState = 1;
+		HH_UIController.Instance.ShowWaitedMessage();
+		Play.Do("wait 1");
+		Assert.Equal(HH_UIScreenState.OfferCongratulationsAPopUp, HH_UIController.Instance.CurrentState);
+
+		Play.Do("click btn_offer_a_no", "wait 1");
+		HH_UIController.Instance.ShowWaitedMessage();
+		Play.Do("wait 1");
+		Assert.Equal(HH_UIScreenState.OfferCongratulationsBPopUp, HH_UIController.Instance.CurrentState);
+		Assert.Equal(new[] { 2, 2 }, new[] { profile.congratulationsAShowState, profile.congratulationsBShowState });
+	}
+
+	[Fact]
+	public void AnUpgradesLabelOpensOntoItsPopUpPlaceUnderAScaledButton()
+	{
+		Play.Start();
+		EngineDriver.RegisterScene("Australia", () =>
+		{
+			LocationScene.Build();
+			Transform upgrade = GameObject.FindGameObjectWithTag("Location").transform.Find("Upgrades/BedUpgrade");
+			upgrade.localScale = new Vector3(2, 2, 1);
+			upgrade.Find("Coins_L").localPosition = new Vector3(30, 10, 0);
+		});
+		Play.NewProfile();
+		HH_ProfileController.Instance.CurrentProfile.IsCanBuyFirstUpgrade = true;
+		Play.Do("click btn_play", "wait 1", "click Level_1", "wait 6", "click btn_continue", "wait 2", "click BedUpgrade", "wait 1");
+		Transform bed = GameObject.Find("BedUpgrade").transform;
+		Assert.Equal(bed.Find("Coins_L").position, bed.Find("Coins").position);
+	}
 }
