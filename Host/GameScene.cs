@@ -111,6 +111,7 @@ public static class GameScene
 		}
 		Transform minigame = Button("btn_minigame", map.transform, 0, typeof(HH_ZumaLevelButton)).transform;
 		Scenes.Object("mini game_non_activ", minigame);
+		Scenes.Object("mini game_activ", minigame).SetActive(false);
 	}
 
 	static HH_UILocation Location(string name, int number, Transform pack)

@@ -25,7 +25,7 @@ public static class ZumaScene
 		controller.zumaBallsPairPrefab = BallPairPrefab();
 		controller.zumaLaser = LaserPrefab();
 		controller.comboPointsPrefab = EngineDriver.CreatePrefab("ComboPoints", go => Scenes.Object("Text", go.transform, typeof(tk2dTextMesh)));
-		// Each slow motion's end takes one effect from the queue, so the effect is needed.
+		// Each slow motion shows one effect from the queue until it ends.
 		controller.SlowMotionEffect = EngineDriver.CreatePrefab("SlowMotionEffect", go => { });
 		controller.StartLevelAnimation = new HH_Animations[0];
 		controller.EndLevelAnimation = new HH_Animations[0];

@@ -30,6 +30,7 @@ public class MiniGameJobTests : GameTest
 		int map = Array.IndexOf(lines, "click btn_minigame");
 		Play.Do(lines.Take(map).ToArray());
 		Assert.False(Play.Active("btn_minigame/mini game_non_activ"));
+		Assert.True(Play.Active("btn_minigame/mini game_activ"));
 		Play.Do("click btn_minigame", "wait 2");
 		Assert.True(Play.Active("ZumaTutorial/btn_zuma_tutorial_ok"));
 		int balance = HH_ProfileController.Instance.CurrentProfile.Balance;
@@ -89,31 +90,6 @@ public class MiniGameJobTests : GameTest
 
 		Assert.Equal(3, nearest.Type);
 		Assert.Equal(aimedType, aimed.Type);
-	}
-
-	[Fact]
-	public void TheMiniGameButtonShowsItsActiveVisualWhenTheMapOpensWithTheMiniGameUnlocked()
-	{
-		Play.Start();
-		Play.NewProfile();
-		for (int level = 0; level < HH_UILevelSelect.Instance.Locations[0].levelsNumber; level++)
-			HH_ProfileController.Instance.CurrentProfile.SetScore(0, level, 100);
-		HH_ProfileController.Instance.Save();
-		Play.Quit();
-
-		Play.ResetStatics();
-		Scenes.RegisterAll();
-		EngineDriver.RegisterScene("Game", () =>
-		{
-			GameScene.Build();
-			// The button's active visual, hidden until the button shows it.
-			Scenes.Object("mini game_activ", GameObject.Find("HH_UIController").transform.Find("LevelSelectPopUp/btn_minigame")).SetActive(false);
-		});
-		EngineDriver.LoadScene("Game");
-		Play.Do("wait 1", "click btn_play", "wait 1");
-
-		Assert.True(Play.Active("btn_minigame/mini game_activ"));
-		Assert.False(Play.Active("btn_minigame/mini game_non_activ"));
 	}
 
 	[Fact]
