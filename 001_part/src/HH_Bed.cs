@@ -1117,7 +1117,7 @@ public class HH_Bed : HH_ComboInteractiveObject
 				}
 				else
 				{
-					order.orderVisual.transform.localPosition += new Vector3(HH_Constants.MultipleItemsOrderOffset, 0, 0);
+					order.orderVisual.transform.localPosition += new Vector3(-HH_Constants.MultipleItemsOrderOffset, 0, 0);
 				}
 			}
 			else

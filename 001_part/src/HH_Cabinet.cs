@@ -52,11 +52,13 @@ public class HH_Cabinet : HH_ComboInteractiveObject
     private float workStartTime;
     private float workPlayTime;
     private float workFinishedStartTime;
+    private float currentOperationTime;
     private bool itemCreated;
     private bool boostActive = false;
     private float boostTime;
     private float cooldownTime;
     private float cooldownEndAnimationDuration = 0;
+    private IEnumerator randomAnimationCoroutine;
     private bool playFinishedAnimation = false;
     private bool cooldownInProgress = false;
     protected bool stopped = false;
@@ -239,6 +241,7 @@ public class HH_Cabinet : HH_ComboInteractiveObject
             // animation ending at startTime + operationTime. For example, operationTime 5, arrival
             // 1 and finish 1 give work from 1 to 4, so workPlayTime is 3.
             startTime = GetTime();
+            currentOperationTime = operationTime;
             workStartTime = startTime;
             if (PatientArrivalAnimation)
                 workStartTime += PatientArrivalAnimation.GetTime();
@@ -362,7 +365,7 @@ public class HH_Cabinet : HH_ComboInteractiveObject
                 // ends.
                 if (HH_GameController.Instance.CurrentLevel.Patients.Length - HH_PointsController.Instance.LostPatients - HH_PointsController.Instance.CuredPatients == 1) // 1 since we dont count patient being cured now
                 {
-                    startTime = GetTime() - operationTime;
+                    startTime = GetTime() - currentOperationTime;
                     if (WorkAnimation)
                         WorkAnimation.Stop();
                     if (childWorkAnimation)
@@ -378,7 +381,7 @@ public class HH_Cabinet : HH_ComboInteractiveObject
             }
         }
         if (state == CabinetState.WorkFinishedAnimation &&
-            (GetTime() - startTime >= operationTime))
+            (GetTime() - startTime >= currentOperationTime))
         {
             if (WorkFinishedAnimation)
                 WorkFinishedAnimation.Stop();
@@ -408,9 +411,10 @@ public class HH_Cabinet : HH_ComboInteractiveObject
             }
 
             // Special Room
-            else if (cabinetType == CabinetType.SpecialRoom && readyIcon && !readyIcon.activeSelf)
+            else if (cabinetType == CabinetType.SpecialRoom)
             {
-                readyIcon.SetActive(true);
+                if (readyIcon && !readyIcon.activeSelf)
+                    readyIcon.SetActive(true);
 
                 if (IsItemGiven)
                 {
@@ -466,7 +470,7 @@ public class HH_Cabinet : HH_ComboInteractiveObject
                 state = CabinetState.Free;
                 DiagnosticAnimation.CrossFade(HH_Constants.AnimationDiagnosticWorkFinish);
 
-                StartCoroutine(DiagnosticRandomAnimationCoroutine());
+                StartCoroutine(randomAnimationCoroutine = DiagnosticRandomAnimationCoroutine());
 
                 AssociatedVertex.OnUnoccupied += PatientLeaveWaitingZone;
             }            
@@ -528,7 +532,7 @@ public class HH_Cabinet : HH_ComboInteractiveObject
         {            
             AssociatedVertex.OnUnoccupied -= PatientLeaveWaitingZone;
             DiagnosticAnimation.CrossFadeQueued(HH_Constants.AnimationDiagnosticIdle, 0.3f);
-            StopCoroutine(DiagnosticRandomAnimationCoroutine());
+            StopCoroutine(randomAnimationCoroutine);
         }
     }
 
@@ -671,7 +675,7 @@ public class HH_Cabinet : HH_ComboInteractiveObject
     public override bool Interruptible()
     {
         //Special Room with Order
-        if (GetTime() - startTime >= operationTime && !itemCreated)
+        if (GetTime() - startTime >= currentOperationTime && !itemCreated)
         {
             var currBed = (HH_Bed)currentPatient.currBed;
             if (!currBed || currBed.SrOrderActive())
@@ -792,7 +796,7 @@ public class HH_Cabinet : HH_ComboInteractiveObject
             DiagnosticAnimation.CrossFade(HH_Constants.AnimationDiagnosticWorkFinish, 0.3f);
         }
         if (AssociatedVertex.occupiedByPatient)
-            StartCoroutine(DiagnosticRandomAnimationCoroutine());
+            StartCoroutine(randomAnimationCoroutine = DiagnosticRandomAnimationCoroutine());
     }
 
     /// <summary>

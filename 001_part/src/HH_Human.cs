@@ -21,8 +21,7 @@ public class HH_Human : MonoBehaviour {
 
     /// <summary>
     /// The setter does nothing when the edge is unchanged, so animations and escalator occupancy
-    /// are only touched on a real change. Setting null keeps the escalator occupancy of the
-    /// previous edge.
+    /// are only touched on a real change.
     /// </summary>
     protected HH_PathingEdge currentPathingEdge
     {
@@ -35,13 +34,8 @@ public class HH_Human : MonoBehaviour {
                 return;
             }
 
-            HH_PathingEdge nextEdge = value;
-
-            // An escalator only releases the human when the next edge is a real non-escalator
-            // edge. Going from escalator to escalator, or clearing to null, leaves the old
-            // escalator counting the human.
-            if (_currentPathingEdge && _currentPathingEdge.isEscalator && nextEdge &&
-                !nextEdge.isEscalator) {
+            // An escalator releases the human on any change of edge, to another edge or to null.
+            if (_currentPathingEdge && _currentPathingEdge.isEscalator) {
                 _currentPathingEdge.HumanOn(false);
             }
 
@@ -468,8 +462,8 @@ public class HH_Human : MonoBehaviour {
                 }
                 else {
                     float restDistance = distance - currentPathingEdge.Length;
-                    currentPathingUnit = currentPathingEdge;
                     currentPathingEdge = currentPath.GetNextEdge();
+                    currentPathingUnit = currentPathingEdge;
 
                     dPos = (nextPathingVertex.position - transform.position).normalized *
                                   restDistance *

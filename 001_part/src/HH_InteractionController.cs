@@ -708,6 +708,10 @@ public class HH_InteractionController : MonoBehaviour {
             {
                 foreach (HH_ConverterResult element in ((HH_Converter)conveyors).Conversions)
                 {
+                    if (element.resultItem == null)
+                    {
+                        continue;
+                    }
                     HH_Item newItem = element.resultItem.GetComponent<HH_Item>();
                     if (resultingItems.Contains(newItem.ID))
                     {

@@ -419,14 +419,14 @@ public class HH_InteractiveObject : HH_Entity
         gameObject.SetActive(true);
         foreach (GameObject objectToDisable in ObjectsToDisableWhenIdIsBanned)
         {
-            // Unlike DisableOnLevel these loops have no null checks, so an empty slot in either
-            // array throws here.
-            objectToDisable.SetActive(true);
+            if (objectToDisable)
+                objectToDisable.SetActive(true);
             
         }
         foreach (GameObject objectToEnable in ObjectsToEnableWhenIdIsBanned)
         {
-            objectToEnable.SetActive(false);
+            if (objectToEnable)
+                objectToEnable.SetActive(false);
         }
     }
 

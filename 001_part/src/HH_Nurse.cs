@@ -817,8 +817,7 @@ public class HH_Nurse : HH_Human {
                 // pose sets the flag back to true, so the ease-back keeps running on later frames.
                 // Only once every mesh matches exactly does the flag stay false, which ends the
                 // ease-back until long work starts again.
-                if (!lastStabilizeParameter ||
-                    trayMeshes[i].transform.localRotation != startTrayLocalRotation[i] ||
+                if (trayMeshes[i].transform.localRotation != startTrayLocalRotation[i] ||
                     ItemAnchors[0].parent.localRotation != startItemAnchorLocalRotation ||
                     trayMeshes[i].transform.localPosition != savedTrayLocalPosition[i]) {
                     

@@ -380,7 +380,7 @@ public class HH_Patient : HH_Human {
 			case PatientPosition.Sit:
 				if (barAnchor != null) barAnchor.localPosition = new Vector3(HH_Constants.healthBarSittingX, HH_Constants.healthBarSittingY, barAnchor.localPosition.z);
 				// Short patients sit lower, so the bar is nudged down and left.
-				if (height < 70f) {
+				if (barAnchor != null && height < 70f) {
 					barAnchor.localPosition -= new Vector3(4, 1, 0);
 				}
 				if (animation) {
@@ -411,7 +411,7 @@ public class HH_Patient : HH_Human {
 				break;
 		}
 
-		if (currBed == null) {
+		if (currBed == null && barAnchor != null) {
 			VerticalHealthGO.transform.localPosition = barAnchor.localPosition;
 		}
 
@@ -1025,9 +1025,8 @@ public class HH_Patient : HH_Human {
 			startAnimationTime = 0;
 			diseaseSprite.transform.localScale = new Vector3(0,0,baseScale.z);
 			diseaseSprite.gameObject.SetActive(true);
-			// Scale grows until x reaches 1, so a base scale under 1 still finishes only once Lerp
-			// clamps at the base; a base x below 1 would loop forever.
-			while (diseaseSprite.transform.localScale.x < 1) {
+			// Scale grows until x reaches the base scale, where Lerp clamps.
+			while (diseaseSprite.transform.localScale.x < baseScale.x) {
 				startAnimationTime += Time.deltaTime;
 				diseaseSprite.transform.localScale = new Vector3(Mathf.Lerp(0, baseScale.x, startAnimationTime/animationTime), Mathf.Lerp(0, baseScale.x, startAnimationTime/animationTime), baseScale.z);
 				yield return null;

@@ -153,4 +153,23 @@ public class FloorTests : GameTest
 		Assert.Same(ann, HH_Nurse.Instance.GetItem("result").TargetPatient);
 		Assert.False(lab.OnNurseInteraction());
 	}
+
+	[Fact]
+	public void TheControllerPassesOverEmptySlotsInConversionsAndInTheObjectsABanSwaps()
+	{
+		Location();
+		HH_Converter lab = new GameObject("Lab", typeof(HH_Converter)).GetComponent<HH_Converter>();
+		lab.Conversions = new[] { new HH_ConverterResult { sourceID = "blood" },
+			new HH_ConverterResult { sourceID = "analysis", resultItem = Item("result", HH_Item.ItemType.PersonalItem).GetComponent<HH_Item>() } };
+		Assert.Equal(new[] { "analysis" }, HH_InteractionController.Instance.GetPrerequisiteItems(new List<string> { "result" }));
+
+		GameObject banned = new GameObject("Banned"), replacement = new GameObject("Replacement");
+		banned.SetActive(false);
+		HH_Cabinet medomatic = GameObject.Find("Medomatic").GetComponent<HH_Cabinet>();
+		medomatic.ObjectsToDisableWhenIdIsBanned = new[] { null, banned };
+		medomatic.ObjectsToEnableWhenIdIsBanned = new[] { null, replacement };
+		HH_InteractionController.Instance.EnableObject("medomatic");
+		Assert.True(banned.activeSelf);
+		Assert.False(replacement.activeSelf);
+	}
 }

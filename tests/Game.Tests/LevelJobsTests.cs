@@ -108,4 +108,30 @@ public class LevelJobsTests : GameTest
 		Assert.Equal(70, HH_PointsController.Instance.Points);
 		Assert.Equal(balance - 300 + 70, Profile.Balance);
 	}
+
+	[Fact]
+	public void AShortPatientWithASmallIconAndNoBarIsSeatedAndDiagnosedAndATwoPartOrderSitsSideBySide()
+	{
+		Play.Start();
+		Play.NewProfile();
+		Play.Do("click btn_play", "wait 1", "click Level_1", "wait 7", "click btn_continue", "wait 2");
+		// The patients of this level come with a disease icon at half size.
+		HH_PatientController.Instance.patientPrefabs[0].transform.Find("DiseaseSprite").localScale = new Vector3(0.5f, 0.5f, 1);
+		Play.Do("click TutorialInfo_au_1", "wait 7");
+		HH_Patient patient = FirstPatient();
+		patient.height = 60;
+		patient.HealthBar = null;
+		patient.Orders = new[] { "item:pills,item:pills" };
+		Play.Do("drag Patient(Clone) Seat1", "wait 1");
+		Assert.Equal("Seat1", patient.CurrentPatientReceiver.name);
+		patient.StartCoroutine(patient.Diagnose());
+		Play.Do("wait 1");
+		Assert.True(patient.diagnosed);
+		Assert.Equal(0.5f, patient.diseaseSprite.localScale.x);
+
+		Play.Do("drag Patient(Clone) Bed", "click DoctorButton", "wait 3");
+		// The pills have no offsets of their own: a pair sits 5 to the left and 5 to the right.
+		Transform cloud = GameObject.Find("Bed/OrderCloud").transform;
+		Assert.Equal(new[] { -5f, 5f }, new[] { cloud.GetChild(0).localPosition.x, cloud.GetChild(1).localPosition.x });
+	}
 }

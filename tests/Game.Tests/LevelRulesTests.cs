@@ -85,6 +85,23 @@ public class LevelRulesTests : GameTest
 	}
 
 	[Fact]
+	public void ASpecialRoomWithoutAReadyIconFinishesOnceAndSendsThePatientBackToBeCured()
+	{
+		Play.Start();
+		Play.NewProfile();
+		HH_GameController.Instance.LoadLevel("Australia", 2);
+		Play.Do("wait 7", "click btn_continue", "wait 2", "click TutorialInfo_au_1", "wait 8");
+		// The location has no special room, so the medomatic plays one.
+		HH_Cabinet room = GameObject.Find("Medomatic").GetComponent<HH_Cabinet>();
+		room.cabinetType = CabinetType.SpecialRoom;
+		room.orderIcon = new GameObject("RoomIcon");
+		GameObject.Find("Patients/Patient(Clone)").GetComponent<HH_Patient>().Orders = new[] { "sr:medomatic" };
+		Play.Do("drag Patient(Clone) Bed", "click DoctorButton", "wait 3", "drag Patient(Clone) Medomatic", "wait 6");
+		Assert.Equal(1, HH_AchievementsController.Instance.achievements.Single(a => a.ID == HH_AchievementsController.AchievementIDs.HundredSpecialRoomUses).Progress);
+		Assert.Equal(1, HH_PointsController.Instance.CuredPatients);
+	}
+
+	[Fact]
 	public void OpeningAnUpgradePreviewsItsNextLevelAndClosingItGoesBack()
 	{
 		Play.Start();
