@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 #region
@@ -43,8 +44,10 @@ public class HH_SaveDataContainer
 
     /// <summary>
     /// Writing to a temporary file and swapping it in leaves the previous contents as the backup,
-    /// so a failed write keeps the old file intact.
+    /// so a failed write keeps the old file intact. Saves of one container, from the main thread and
+    /// the save worker, run one at a time, since they share the temporary file.
     /// </summary>
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public void SaveAndEncrypt(string path)
     {
         string temp = path + "_temp";

@@ -146,6 +146,24 @@ public class SaveDataContainerTests : GameTest
 	}
 
 	[Fact]
+	public void SavesOfOneContainerFromTheMainThreadAndTheWorkerAllLand()
+	{
+		File.WriteAllText(File0, string.Empty);
+		HH_SaveDataContainer c = Container(7, "Ann");
+		StringWriter log = new StringWriter();
+		TextWriter console = System.Console.Out;
+		System.Console.SetOut(log);
+		Thread worker = new Thread(() => { for (int i = 0; i < 100; i++) c.SaveAndEncrypt(File0); });
+		worker.Start();
+		for (int i = 0; i < 100; i++)
+			c.SaveAndEncrypt(File0);
+		worker.Join();
+		System.Console.SetOut(console);
+
+		Assert.DoesNotContain("Exception", log.ToString());
+	}
+
+	[Fact]
 	public void ABrokenFileFallsBackToTheBackupAndThenToAnEmptyFile()
 	{
 		File.WriteAllText(File0, string.Empty);
