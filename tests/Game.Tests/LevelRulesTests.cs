@@ -64,13 +64,19 @@ public class LevelRulesTests : GameTest
 		Assert.Equal(5, Patients());
 	}
 
-	[Fact]
-	public void AnInfectiousPatientAddsTheInfectionMachinesDamageToWhatAWaitingPatientLoses()
+	/// <summary>Level 2 from a new profile, its tutorial clicked away and its first patient in.</summary>
+	static void PlayLevelTwo()
 	{
 		Play.Start();
 		Play.NewProfile();
 		HH_GameController.Instance.LoadLevel("Australia", 2);
 		Play.Do("wait 7", "click btn_continue", "wait 2", "click TutorialInfo_au_1", "wait 8");
+	}
+
+	[Fact]
+	public void AnInfectiousPatientAddsTheInfectionMachinesDamageToWhatAWaitingPatientLoses()
+	{
+		PlayLevelTwo();
 		HH_Patient cold = GameObject.Find("Patients/Patient(Clone)").GetComponent<HH_Patient>();
 		float hp = cold.HP;
 		Play.Do("wait 1");
@@ -87,10 +93,7 @@ public class LevelRulesTests : GameTest
 	[Fact]
 	public void ASpecialRoomWithoutAReadyIconFinishesOnceAndSendsThePatientBackToBeCured()
 	{
-		Play.Start();
-		Play.NewProfile();
-		HH_GameController.Instance.LoadLevel("Australia", 2);
-		Play.Do("wait 7", "click btn_continue", "wait 2", "click TutorialInfo_au_1", "wait 8");
+		PlayLevelTwo();
 		// The location has no special room, so the medomatic plays one.
 		HH_Cabinet room = GameObject.Find("Medomatic").GetComponent<HH_Cabinet>();
 		room.cabinetType = CabinetType.SpecialRoom;
