@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue E: the route graph, vertex occupancy, the nurse's items and a converter.
+/// The route graph, vertex occupancy, the nurse's items and a converter.
 /// </summary>
 public class FloorTests : GameTest
 {

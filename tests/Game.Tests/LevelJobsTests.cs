@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 4 and 6: hospital levels of the location "Australia" played from the map, through the host's
+/// Hospital levels of the location "Australia" played from the map, through the host's
 /// scenes and commands.
 /// </summary>
 public class LevelJobsTests : GameTest

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue F: level data, targets, coins, the patients' schedule and waiting line, upgrades, achievements.
+/// Level data, targets, coins, the patients' schedule and waiting line, upgrades, achievements.
 /// </summary>
 public class LevelRulesTests : GameTest
 {
