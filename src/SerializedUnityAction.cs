@@ -95,9 +95,9 @@ public class SerializedUnityAction
 		{
 			return false;
 		}
-		foreach (Entry current in this.entries)
+		foreach (Entry entry in this.entries)
 		{
-			if (current.target == target && current.methodsNames.Contains(handler.Method.Name))
+			if (entry.target == target && entry.methodsNames.Contains(handler.Method.Name))
 			{
 				return true;
 			}
@@ -114,16 +114,16 @@ public class SerializedUnityAction
 		Object target = handler.Target as Object;
 		// Targets is a projection of entries in the same order, so this index also indexes
 		// entries.
-		int num = Enumerable.ToList(this.Targets).IndexOf(target);
-		if (num == -1)
+		int index = Enumerable.ToList(this.Targets).IndexOf(target);
+		if (index == -1)
 		{
 			return;
 		}
-		this.entries[num].methodsNames.Remove(handler.Method.Name);
+		this.entries[index].methodsNames.Remove(handler.Method.Name);
 		// An entry is dropped once its last method name is removed.
-		if (this.entries[num].methodsNames.Count == 0)
+		if (this.entries[index].methodsNames.Count == 0)
 		{
-			this.entries.RemoveAt(num);
+			this.entries.RemoveAt(index);
 		}
 	}
 
@@ -133,23 +133,23 @@ public class SerializedUnityAction
 		// change what Invoke calls.
 		if (this.action == null)
 		{
-			foreach (Entry current in this.entries)
+			foreach (Entry entry in this.entries)
 			{
-				Object @object = current.target;
-				if (@object == null)
+				Object target = entry.target;
+				if (target == null)
 				{
 					continue;
 				}
-				GameObject gameObject = @object as GameObject;
+				GameObject gameObject = target as GameObject;
 				if (gameObject != null)
 				{
 					// A GameObject target is bound through its SerializedUnityActionReactor
 					// component, so the stored method names must exist on that component.
-					@object = gameObject.GetComponent<SerializedUnityActionReactor>();
+					target = gameObject.GetComponent<SerializedUnityActionReactor>();
 				}
-				foreach (string current2 in current.methodsNames)
+				foreach (string methodName in entry.methodsNames)
 				{
-					this.action += (Delegate.CreateDelegate(typeof(Action<string, GameObject>), @object, current2) as Action<string, GameObject>);
+					this.action += (Delegate.CreateDelegate(typeof(Action<string, GameObject>), target, methodName) as Action<string, GameObject>);
 				}
 			}
 		}
