@@ -38,7 +38,7 @@ public class SerializedUnityAction
 	{
 		get
 		{
-			return Enumerable.ToArray(Enumerable.Select(this.entries, (Entry e) => e.target));
+			return this.entries.Select(e => e.target).ToArray();
 		}
 	}
 
@@ -73,13 +73,13 @@ public class SerializedUnityAction
 		}
 		// Handlers on the same target share one entry and add method names to it.
 		Object target = handler.Target as Object;
-		if (!Enumerable.Contains(this.Targets, target))
+		if (!this.Targets.Contains(target))
 		{
 			this.entries.Add(new Entry(target, handler.Method.Name));
 		}
 		else
 		{
-			Entry entry = Enumerable.First(this.entries, (Entry e) => e.target == target);
+			Entry entry = this.entries.First(e => e.target == target);
 			entry.methodsNames.Add(handler.Method.Name);
 		}
 	}
@@ -91,7 +91,7 @@ public class SerializedUnityAction
 			return false;
 		}
 		Object target = handler.Target as Object;
-		if (!Enumerable.Contains(this.Targets, target))
+		if (!this.Targets.Contains(target))
 		{
 			return false;
 		}
@@ -114,7 +114,7 @@ public class SerializedUnityAction
 		Object target = handler.Target as Object;
 		// Targets is a projection of entries in the same order, so this index also indexes
 		// entries.
-		int index = Enumerable.ToList(this.Targets).IndexOf(target);
+		int index = this.Targets.ToList().IndexOf(target);
 		if (index == -1)
 		{
 			return;
