@@ -187,7 +187,7 @@ public class HH_Bed : HH_ComboInteractiveObject
 
 	// returns the respective gameobject from upgraded art
 	// or null if no such object was found
-	GameObject AssignUpgradedObject(GameObject upgrade, string objectName)
+	GameObject FindUpgradedObject(GameObject upgrade, string objectName)
 	{
 		Transform objectFromUpgrade = upgrade.transform.Find(objectName);
 		if (objectFromUpgrade != null)
@@ -231,25 +231,25 @@ public class HH_Bed : HH_ComboInteractiveObject
 				{
 					// assign arts from upgrade, if such arts exist
 					// START
-					GameObject sprite = AssignUpgradedObject(child, bed_clean);
+					GameObject sprite = FindUpgradedObject(child, bed_clean);
 					if (sprite)
 					{
 						bedClean = sprite;
 					}
 
-					sprite = AssignUpgradedObject(child, bed_dirty);
+					sprite = FindUpgradedObject(child, bed_dirty);
 					if (sprite)
 					{
 						bedDirty = sprite;
 					}
 
-					sprite = AssignUpgradedObject(child, bed_creased);
+					sprite = FindUpgradedObject(child, bed_creased);
 					if (sprite)
 					{
 						bedCreased = sprite;
 					}
 
-					sprite = AssignUpgradedObject(child, bed_patient);
+					sprite = FindUpgradedObject(child, bed_patient);
 					if (sprite)
 					{
 						bedPatient = sprite;
