@@ -969,11 +969,11 @@ public class HH_Bed : HH_ComboInteractiveObject
 		state = BedState.Order;
 		// One order entry may hold several comma-separated parts, each "type:id", such as an item
 		// and a special room raised together. All of them share one threshold.
-		string[] s = currentPatient.Orders[currentOrderIndex].Split(',');
-		int ordersCount = s.Length;
-		for(int i = 0; i < s.Length; i++)
+		string[] parts = currentPatient.Orders[currentOrderIndex].Split(',');
+		int ordersCount = parts.Length;
+		for(int i = 0; i < parts.Length; i++)
 		{
-			string[] paramsArray = s[i].Split(':');
+			string[] paramsArray = parts[i].Split(':');
 			HH_Order newOrder = null;
 			switch (paramsArray[0])
 			{
@@ -1079,7 +1079,7 @@ public class HH_Bed : HH_ComboInteractiveObject
 		orderDone = true;
 	}
 
-	void CreateOrderVisual(GameObject source, GameObject orderCloud, HH_Order order, int ordersCount = 1, int currentOrder = 0)
+	void CreateOrderVisual(GameObject source, GameObject cloud, HH_Order order, int ordersCount = 1, int orderIndex = 0)
 	{
 		if (!source)
 		{
@@ -1087,7 +1087,7 @@ public class HH_Bed : HH_ComboInteractiveObject
 		}
 
 		order.orderVisual = (GameObject)Instantiate(source);
-		order.orderVisual.transform.parent = orderCloud.transform;
+		order.orderVisual.transform.parent = cloud.transform;
 		
 		HH_ItemsCloudOffset offset = order.orderVisual.GetComponent<HH_ItemsCloudOffset>();
 		tk2dSprite sprite = order.orderVisual.GetComponent<tk2dSprite>();
@@ -1109,7 +1109,7 @@ public class HH_Bed : HH_ComboInteractiveObject
 		
 		if (ordersCount == 2)
 		{
-			if (currentOrder == 0)
+			if (orderIndex == 0)
 			{
 				if (offset)
 				{
@@ -1133,8 +1133,8 @@ public class HH_Bed : HH_ComboInteractiveObject
 			}
 		}
 		
-		orderCloud.SetActive(true);
-		currentCloud = orderCloud;
+		cloud.SetActive(true);
+		currentCloud = cloud;
 		HH_TutorialItem.CatchGameObjectToShade(order.orderVisual);
 	}
 
