@@ -634,8 +634,7 @@ public class HH_Bed : HH_ComboInteractiveObject
 			if (bedAnalysis.activeSelf) //taking analysis sample
 			{
 				HH_DoctorController.Instance.analysisExample.GetComponent<HH_Item>().TargetPatient = currentPatient;
-				bool changed = HH_Nurse.Instance.AddItem(HH_DoctorController.Instance.analysisExample);
-				if (changed)
+				if (HH_Nurse.Instance.AddItem(HH_DoctorController.Instance.analysisExample))
 				{
 					bedAnalysis.SetActive(false);
 					foreach (HH_Order order in currentOrders) 
