@@ -20,7 +20,6 @@ public static class XmlHelper
 		xmlDocument.LoadXml(textAsset.text);
 		// The text has already been parsed, so the asset can be unloaded.
 		Resources.UnloadAsset(textAsset);
-		textAsset = null;
 		return xmlDocument;
 	}
 
@@ -34,7 +33,6 @@ public static class XmlHelper
 			XmlTextReader result = new XmlTextReader(new StringReader(textAsset.text));
 			result.XmlResolver = null;
 			Resources.UnloadAsset(textAsset);
-			textAsset = null;
 			return result;
 		}
 		// When the flag is false, the path is a file path rather than a Resources path.
@@ -50,12 +48,12 @@ public static class XmlHelper
 		{
 			// The first matching child that has a "value" attribute wins. If none has one, the
 			// method returns string.Empty.
-			if (!(xmlNode.Name != paramName))
+			if (xmlNode.Name == paramName)
 			{
-				XmlNode xmlNode2 = xmlNode.Attributes["value"];
-				if (xmlNode2 != null)
+				XmlNode valueAttribute = xmlNode.Attributes[sm_value];
+				if (valueAttribute != null)
 				{
-					return xmlNode2.Value;
+					return valueAttribute.Value;
 				}
 			}
 		}
@@ -67,7 +65,7 @@ public static class XmlHelper
 		string stringParam = XmlHelper.GetStringParam(parentNode, paramName);
 		float result;
 		// A missing or unparsable value gives 0.
-		bool flag = float.TryParse(stringParam, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result);
+		float.TryParse(stringParam, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result);
 		return result;
 	}
 
@@ -75,7 +73,7 @@ public static class XmlHelper
 	{
 		string stringParam = XmlHelper.GetStringParam(parentNode, paramName);
 		int result;
-		bool flag = int.TryParse(stringParam, out result);
+		int.TryParse(stringParam, out result);
 		return result;
 	}
 
@@ -98,7 +96,7 @@ public static class XmlHelper
 	public static XmlNode AppendChild(this XmlNode node, string nodeName, string value)
 	{
 		// Writes under "value", so GetStringParam can read it back.
-		return node.AppendChild(XmlHelper.CreateNode(node.OwnerDocument, nodeName, "value", value));
+		return node.AppendChild(XmlHelper.CreateNode(node.OwnerDocument, nodeName, sm_value, value));
 	}
 
 	public static XmlNode AppendChild(this XmlNode node, string nodeName, string attributeName, string attributeValue)
