@@ -87,7 +87,7 @@ public class HH_GameController : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (btnContinue) btnContinue.ButtonPressedEvent -= CanStartLevel;
+        if (btnContinue) btnContinue.ButtonPressedEvent -= OnContinuePressed;
         if (HH_UISwitchFullscreen.Instance != null)
         {
             HH_UISwitchFullscreen.Instance.AltEnterPressed -= OnAltEnterPressed;
@@ -185,13 +185,13 @@ public class HH_GameController : MonoBehaviour
         canStartLevel = false;
         if (HH_UIController.Instance.LoadingScreen)
         {
-            var GO = HH_UIController.Instance.LoadingScreen.transform.Find("Visual/btn_continue");
-            if (GO)
+            var btnContinueTransform = HH_UIController.Instance.LoadingScreen.transform.Find("Visual/btn_continue");
+            if (btnContinueTransform)
             {
-                btnContinue = GO.GetComponent<tk2dButton>();
+                btnContinue = btnContinueTransform.GetComponent<tk2dButton>();
                 if (btnContinue)
                 {
-                    btnContinue.ButtonPressedEvent += CanStartLevel;
+                    btnContinue.ButtonPressedEvent += OnContinuePressed;
                     // Clears pending input so that the press which opened loading cannot trigger
                     // Continue straight away.
                     Input.ResetInputAxes();
@@ -259,12 +259,11 @@ public class HH_GameController : MonoBehaviour
             yield return StartCoroutine(loadBundle());
             AssetBundle bundle = tk2dSystem.currentAssetBundle;
             lastLevelLocation = levelName;
-            AssetBundleRequest async = null;
             // Bundle asset names for non-location loads spell the city with an underscore.
             // Location prefabs carry the "_prefab_Location" suffix instead.
             if (!isLocation) levelName = levelName.Replace("NewYork", "New_York");
             if (isLocation) levelName += "_prefab_Location";
-            async = bundle.LoadAsync(levelName, typeof (GameObject));
+            AssetBundleRequest async = bundle.LoadAsync(levelName, typeof (GameObject));
             yield return async;
             Instantiate(async.asset);
             // Unload(false) frees the bundle's own data but keeps the instantiated assets alive.
@@ -320,13 +319,12 @@ public class HH_GameController : MonoBehaviour
     /// Continue button handler. It unsubscribes itself so that one press is counted only once, and
     /// it brings back the loading animation.
     /// </summary>
-    private void CanStartLevel(tk2dButton source)
+    private void OnContinuePressed(tk2dButton source)
     {
-        var btn = source;
-        if (HH_UIController.Instance.LoadingScreen && btn)
+        if (HH_UIController.Instance.LoadingScreen && source)
         {
-            btn.ButtonPressedEvent -= CanStartLevel;
-            btn.gameObject.SetActive(false);
+            source.ButtonPressedEvent -= OnContinuePressed;
+            source.gameObject.SetActive(false);
         }
 
         var cardioGram = HH_UIController.Instance.LoadingScreen.transform.Find("Visual/loading_anim");
@@ -342,10 +340,10 @@ public class HH_GameController : MonoBehaviour
     /// This loads synchronously despite being a coroutine, so the result is already in loadingLevel
     /// when the yield returns.
     /// </summary>
-    private System.Collections.IEnumerator LoadLevelFromPath(string filePath, bool upgradeLoadingScreen = true)
+    private System.Collections.IEnumerator LoadLevelFromPath(string filePath, bool updateLoadingScreen = true)
     {
         loadingLevel = HH_Level.LoadFromText(HH_StreamingAssets.LoadTextFromResources(filePath));
-        if (upgradeLoadingScreen)
+        if (updateLoadingScreen)
             HH_UIController.Instance.UpdateLoadingScreenData(loadingLevel.Target, loadingLevel.StarTarget);
         yield break;
     }
@@ -367,19 +365,19 @@ public class HH_GameController : MonoBehaviour
         HH_InteractionController.Instance.ObjectsIDsToDisable = new List<string>(level.ObjectIDsToDisable);
         HH_InteractionController.Instance.DisableUpgrading(blockedUpgradeIDs);
 
-        Transform GO = null;
+        Transform upgradesTransform = null;
         if (locationGO != null)
         {
-            GO = locationGO.transform.Find("Upgrades");
+            upgradesTransform = locationGO.transform.Find("Upgrades");
         }
-        if (GO == null)
+        if (upgradesTransform == null)
         {
             Debug.LogError("No upgrades GameObject found. Make sure it's called 'Upgrades' and is a child of the location GameObject");
             canCallStart = true;
         }
         else
         {
-            upgradesGO = GO.gameObject;
+            upgradesGO = upgradesTransform.gameObject;
             // If the player cannot afford an upgrade or is not yet allowed one, upgrades are
             // skipped. A leading upgrade tutorial is stepped past so that it does not fire during
             // play.
@@ -776,7 +774,7 @@ public class HH_GameController : MonoBehaviour
         HH_ProfileController.Instance.Save();
 	}
 
-    private float tempTimeScale = 1;
+    private float timeScaleBeforeFocusLoss = 1;
     private void OnApplicationFocus(bool focusStatus)
     {
         // Acts only on a real change, so the repeated calls from the phone-state poll do not
@@ -803,12 +801,12 @@ public class HH_GameController : MonoBehaviour
                 }
                 // Saves the time scale before freezing it at 0, so regaining focus restores the
                 // earlier value.
-                tempTimeScale = Time.timeScale;
+                timeScaleBeforeFocusLoss = Time.timeScale;
                 Time.timeScale = 0;
             }
             else
             {
-                Time.timeScale = tempTimeScale;
+                Time.timeScale = timeScaleBeforeFocusLoss;
             }
 
             FocusStatus = focusStatus;
@@ -1087,7 +1085,7 @@ public class HH_GameController : MonoBehaviour
         HH_LocationSaveData[] saveDatas = HH_ProfileController.Instance.CurrentProfile.LocationSaveDatas;
         if (!saveDatas[1].Bought)
         {
-            int offerID = 1;
+            int offerBit = 1;
             // Level numbers come from a comma-separated resource. Entries that fail to parse
             // become 0 and never match a level.
             string[] fileLines = HH_StreamingAssets.LoadTextFromResources("levelNumbersForSEOffers").Split(new[] {','});
@@ -1125,9 +1123,9 @@ public class HH_GameController : MonoBehaviour
                 // i of wasOfferShown records each offer, so each is shown only once, and only
                 // while location 1 is not bought.
                 if (HH_UILevelSelect.Instance.CurrentLevel == LevelNumbersForSEOffers[i] - 1 &&
-                    (HH_ProfileController.Instance.CurrentProfile.wasOfferShown & (offerID << i)) == 0)
+                    (HH_ProfileController.Instance.CurrentProfile.wasOfferShown & (offerBit << i)) == 0)
                 {
-                    HH_ProfileController.Instance.CurrentProfile.wasOfferShown |= (offerID << i);
+                    HH_ProfileController.Instance.CurrentProfile.wasOfferShown |= (offerBit << i);
                     return HH_UIScreenState.OfferSEPopUp;
                 }
             }
@@ -1319,22 +1317,22 @@ public class HH_GameController : MonoBehaviour
         // paused.
         if ((Time.realtimeSinceStartup - phoneStateRequestTimer) < 1) return;
         phoneStateRequestTimer = Time.realtimeSinceStartup;
-        var jo = AdSystemBridge.currentActivity;
+        var activity = AdSystemBridge.currentActivity;
         if (phoneService == null)
         {
-            phoneService = jo.Call<AndroidJavaObject>("getSystemService", "phone");
+            phoneService = activity.Call<AndroidJavaObject>("getSystemService", "phone");
             if (phoneService == null)
             {
                 HH_InAppsController.Instance.Log("phone service is NULL");
                 return;
             }
         }
-        int State = phoneService.Call<int>("getCallState");
+        int callState = phoneService.Call<int>("getCallState");
         // In the Android call states, 1 means ringing. Only a change between ringing and not
         // ringing is acted on, treated as losing or regaining focus.
-        if ((State == 1 && isCallingNow == false) || (State != 1 && isCallingNow))
+        if ((callState == 1 && isCallingNow == false) || (callState != 1 && isCallingNow))
         {
-            isCallingNow = State == 1;
+            isCallingNow = callState == 1;
             OnApplicationFocus(!isCallingNow);
             if (OnIncommingCallEvent != null)
                 OnIncommingCallEvent(!isCallingNow);
