@@ -276,32 +276,32 @@ public class HH_UILocation : MapElement
 			// A score of -1 means an unplayed level, which rules out both completed and starred.
 			// Starred needs all levels completed and on star target.
 			bool completed = true;
-			bool starred = true;
+			bool allStarred = true;
 			for (var i = 0; i < levelsNumber; i++)
 			{
 				if (HH_ProfileController.Instance.CurrentProfile.GetScore(number, i) == -1) {
 					completed = false;
-					starred = false;
+					allStarred = false;
 					break;
 				}
-				if (starred && !HH_ProfileController.Instance.CurrentProfile.GetStarTarget(number, i)) {
-					starred = false;
+				if (allStarred && !HH_ProfileController.Instance.CurrentProfile.GetStarTarget(number, i)) {
+					allStarred = false;
 				}
 			}
 			// The chosen location uses the Active variants of the same three outcomes.
 			if (HH_UILocation.Instance == this) {
-				if (starred) {
+				if (allStarred) {
 					State = LocationState.ActiveStarred;
-				} else if (completed == true) {
+				} else if (completed) {
 					State = LocationState.ActiveCompleted;
 				} else {
 					State = LocationState.Active;
 				}
 				
 			} else {
-				if (starred) {
+				if (allStarred) {
 					State = LocationState.Starred;
-				} else if (completed == true) {
+				} else if (completed) {
 					State = LocationState.Completed;
 				} else {
 					State = LocationState.Unlocked;
@@ -350,7 +350,7 @@ public class HH_UILocation : MapElement
 				levels[i].gameObject.SetActive(true);
 				levels[i].location = locationName;
 				levels[i].number = i;
-				if (HH_ProfileController.Instance.CurrentProfile.IsLevelUnlocked(number, i) == true)
+				if (HH_ProfileController.Instance.CurrentProfile.IsLevelUnlocked(number, i))
 				{
 					levels[i].Enable();
 				}
@@ -400,17 +400,17 @@ public class HH_UILocation : MapElement
 			gameObject.SetActive(false);
 	}	
 	
-	public bool UnlockLevel(int number)
+	public bool UnlockLevel(int level)
 	{
 		// Index above the range returns false, which UnlockNextLevel reads as the end of the
 		// location.
-		if (number >= levelsNumber)
+		if (level >= levelsNumber)
 			return false;		
 		// The level buttons are shared, so only the chosen location's button is enabled.
 		if (Instance == this)
-			levels[number].Enable();
+			levels[level].Enable();
 		
-		HH_ProfileController.Instance.CurrentProfile.UnlockLevel(this.number, number);
+		HH_ProfileController.Instance.CurrentProfile.UnlockLevel(this.number, level);
 		
 		return true;
 	}
