@@ -208,11 +208,11 @@ public class HH_UILevel : MapElement {
         if (number == -1) return;
         base.Enable();
         Initialize();
-        HH_UILevelSelect locationPage = HH_UILevelSelect.Instance;
+        HH_UILevelSelect levelSelect = HH_UILevelSelect.Instance;
         // A score of -1 means not passed; relaxed passes take priority over the star target.
-        if (HH_ProfileController.Instance.CurrentProfile.GetScore(locationPage.CurrentLocation, number) != -1) {
-			bool starTarget = HH_ProfileController.Instance.CurrentProfile.GetStarTarget(locationPage.CurrentLocation, number);
-			bool relaxed = HH_ProfileController.Instance.CurrentProfile.GetRelaxed(locationPage.CurrentLocation, number);
+        if (HH_ProfileController.Instance.CurrentProfile.GetScore(levelSelect.CurrentLocation, number) != -1) {
+			bool starTarget = HH_ProfileController.Instance.CurrentProfile.GetStarTarget(levelSelect.CurrentLocation, number);
+			bool relaxed = HH_ProfileController.Instance.CurrentProfile.GetRelaxed(levelSelect.CurrentLocation, number);
 			if (relaxed) {
 				State = LevelState.PassedRelax;
 			} else if (starTarget) {
