@@ -10,19 +10,19 @@ public class HF_Logo : MonoBehaviour
 	public HF_Logo nextLogo;
 	public bool isFirst = false;
 
-	private tk2dSprite _s;
-	private tk2dSpriteFromTexture _s2;
-	private HF_LocalizableSpriteFromTextureLogo _l;
+	private tk2dSprite _sprite;
+	private tk2dSpriteFromTexture _spriteFromTexture;
+	private HF_LocalizableSpriteFromTextureLogo _localizableSprite;
 
 	private tk2dSprite sprite
 	{
 		get
 		{
-			if (_s == null)
+			if (_sprite == null)
 			{
-				_s = GetComponent<tk2dSprite>();
+				_sprite = GetComponent<tk2dSprite>();
 			}
-			return _s;
+			return _sprite;
 		}
 	}
 
@@ -30,11 +30,11 @@ public class HF_Logo : MonoBehaviour
 	{
 		get
 		{
-			if (_s2 == null)
+			if (_spriteFromTexture == null)
 			{
-				_s2 = GetComponent<tk2dSpriteFromTexture>();
+				_spriteFromTexture = GetComponent<tk2dSpriteFromTexture>();
 			}
-			return _s2;
+			return _spriteFromTexture;
 		}
 	}
 
@@ -42,11 +42,11 @@ public class HF_Logo : MonoBehaviour
 	{
 		get
 		{
-			if (_l == null)
+			if (_localizableSprite == null)
 			{
-				_l = GetComponent<HF_LocalizableSpriteFromTextureLogo>();
+				_localizableSprite = GetComponent<HF_LocalizableSpriteFromTextureLogo>();
 			}
-			return _l;
+			return _localizableSprite;
 		}
 	}
 
@@ -94,17 +94,17 @@ public class HF_Logo : MonoBehaviour
 
 	void OnNextState()
 	{
-		int st = state + 1;
-		switch (st)
+		int nextState = state + 1;
+		switch (nextState)
 		{
             case 0:
-                SwitchState(st, m_appearTime, ZeroFade, FullFade);
+                SwitchState(nextState, m_appearTime, ZeroFade, FullFade);
                 break;
             case 1:
-                SwitchState(st, m_showTime, FullFade, FullFade);
+                SwitchState(nextState, m_showTime, FullFade, FullFade);
                 break;
             case 2:
-                SwitchState(st, m_hideTime, FullFade, ZeroFade);
+                SwitchState(nextState, m_hideTime, FullFade, ZeroFade);
                 break;
             default:
                 OnStatesEnd();
