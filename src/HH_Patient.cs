@@ -185,17 +185,17 @@ public class HH_Patient : HH_Human {
 		diseaseSprite = transform.Find("DiseaseSprite");
 		if (diseaseSprite) {
 			diseaseSprite.localPosition = HH_Utils.WithNewZ(diseaseSprite.localPosition, HH_Constants.DiseaseSpriteZOffset);
-			string s;
+			string spriteName;
 			if (disease.IsUnidentified) {
-				s = HH_DiseaseController.Instance.UnknownDiseaseSpriteName;
+				spriteName = HH_DiseaseController.Instance.UnknownDiseaseSpriteName;
 			}
 			else {
-				s = disease.spriteName;
+				spriteName = disease.spriteName;
 			}
-			diseaseSprite.GetComponent<tk2dSprite>().SetSprite(s);
+			diseaseSprite.GetComponent<tk2dSprite>().SetSprite(spriteName);
 		}
 		
-		sMeshRenderer = transform.GetComponentInChildren<SkinnedMeshRenderer>();;
+		sMeshRenderer = transform.GetComponentInChildren<SkinnedMeshRenderer>();
 
 		for (int i = 0; i <  sMeshRenderer.materials.Length; i++) {
 			sMeshRenderer.materials[i].SetColor("_Color", new Color(sMeshRenderer.materials[i].color.r, sMeshRenderer.materials[i].color.g, sMeshRenderer.materials[i].color.b, 1f));
@@ -805,9 +805,9 @@ public class HH_Patient : HH_Human {
 		if (Destroying) {
 			// Alpha falls linearly from 1 to 0 over the delay; e.g. with a delay of 2 and Speed 35
 			// the window is about 0.057 seconds.
-			float alfa = (DestroyTime - Time.time) / (HH_Constants.CuredPatientDisappearenceDelay / Speed);
+			float alpha = (DestroyTime - Time.time) / (HH_Constants.CuredPatientDisappearenceDelay / Speed);
 			for (int i = 0; i <  sMeshRenderer.materials.Length; i++) {
-            	sMeshRenderer.materials[i].SetColor("_Color", new Color(sMeshRenderer.materials[i].color.r, sMeshRenderer.materials[i].color.g, sMeshRenderer.materials[i].color.b, alfa));
+            	sMeshRenderer.materials[i].SetColor("_Color", new Color(sMeshRenderer.materials[i].color.r, sMeshRenderer.materials[i].color.g, sMeshRenderer.materials[i].color.b, alpha));
 			}
 		}
 		
