@@ -108,11 +108,11 @@ public class HH_Patient : HH_Human {
 	
 	private bool show;
 	private float animationTime = 0f;
-	private float startAnimationTime = 0f;
+	private float elapsedAnimationTime = 0f;
 	private float percent = 0f;
 	private Vector3 baseScale;
 	private bool coroutineEnabled; //идет анимация (иконки болезни) 
-	private bool isQueue;
+	private bool iconAnimationQueued;
 	
 	protected override void Awake() {
 		shouldLoseHealth = false;
@@ -1009,7 +1009,7 @@ public class HH_Patient : HH_Human {
 				StartCoroutine(DiseaseIconAnimationCoroutine());
 			}
 			else {
-				isQueue = true;
+				iconAnimationQueued = true;
 				show = value;
 			}
 		}
@@ -1022,31 +1022,31 @@ public class HH_Patient : HH_Human {
 		animationTime = HH_Constants.DiseaseSpriteAnimationTime;
 		baseScale = diseaseSprite.transform.localScale;
 		if (show) {
-			startAnimationTime = 0;
+			elapsedAnimationTime = 0;
 			diseaseSprite.transform.localScale = new Vector3(0,0,baseScale.z);
 			diseaseSprite.gameObject.SetActive(true);
 			// Scale grows until x reaches the base scale, where Lerp clamps.
 			while (diseaseSprite.transform.localScale.x < baseScale.x) {
-				startAnimationTime += Time.deltaTime;
-				diseaseSprite.transform.localScale = new Vector3(Mathf.Lerp(0, baseScale.x, startAnimationTime/animationTime), Mathf.Lerp(0, baseScale.x, startAnimationTime/animationTime), baseScale.z);
+				elapsedAnimationTime += Time.deltaTime;
+				diseaseSprite.transform.localScale = new Vector3(Mathf.Lerp(0, baseScale.x, elapsedAnimationTime/animationTime), Mathf.Lerp(0, baseScale.x, elapsedAnimationTime/animationTime), baseScale.z);
 				yield return null;
 			}
 		}
 		else {
-			startAnimationTime = 0;
+			elapsedAnimationTime = 0;
 			diseaseSprite.transform.localScale = baseScale;
 			while (diseaseSprite.transform.localScale.x > 0) {
-				startAnimationTime += Time.deltaTime;
-				diseaseSprite.transform.localScale = new Vector3(Mathf.Lerp(baseScale.x, 0, startAnimationTime/animationTime), Mathf.Lerp(baseScale.x, 0, startAnimationTime/animationTime), baseScale.z);
+				elapsedAnimationTime += Time.deltaTime;
+				diseaseSprite.transform.localScale = new Vector3(Mathf.Lerp(baseScale.x, 0, elapsedAnimationTime/animationTime), Mathf.Lerp(baseScale.x, 0, elapsedAnimationTime/animationTime), baseScale.z);
 				yield return null;
 			}
 			diseaseSprite.gameObject.SetActive(false);
 			diseaseSprite.transform.localScale = baseScale;
 		}
 		
-		if (isQueue){
+		if (iconAnimationQueued){
 			StartCoroutine(DiseaseIconAnimationCoroutine());
-			isQueue = false;
+			iconAnimationQueued = false;
 		}
 		else {
 			coroutineEnabled = false;
