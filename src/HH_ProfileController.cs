@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-#region
-
-#endregion
-
 /// <summary>
 /// Keeps three profile slots in memory, mirrors their existence and names into the save wrapper,
 /// and drives the profile select, create and delete buttons.
@@ -168,7 +164,7 @@ public class HH_ProfileController : MonoBehaviour
 
     public bool HasAccount()
     {
-        return !(CurrentProfile == null || !CurrentProfile.exists);
+        return CurrentProfile != null && CurrentProfile.exists;
     }
 
     private void Start()
@@ -210,7 +206,7 @@ public class HH_ProfileController : MonoBehaviour
     {
         yield return null;
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < profilesNumber; i++)
             UpdateVisual(i);
     }
 
@@ -221,7 +217,7 @@ public class HH_ProfileController : MonoBehaviour
     private void OnProfileButton(tk2dButton source)
     {
         int index = -1;
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < profilesNumber; i++)
             if (profileButtons[i] == source)
             {
                 index = i;
@@ -249,7 +245,7 @@ public class HH_ProfileController : MonoBehaviour
     private void OnProfileDeleteButton(tk2dButton source)
     {
         int index = -1;
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < profilesNumber; i++)
             if (profileDeleteButtons[i] == source)
             {
                 index = i;
