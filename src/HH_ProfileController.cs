@@ -301,23 +301,23 @@ public class HH_ProfileController : MonoBehaviour
         tk2dTextMesh[] labels = profileButtons[index].gameObject.GetComponentsInChildren<tk2dTextMesh>(true);
         foreach (var label in labels)
         {
-            string str;
+            string caption;
             if (profiles[index].exists)
             {
-                str = profiles[index].name;
+                caption = profiles[index].name;
                 HH_LocalizableText localizable = label.GetComponent<HH_LocalizableText>();
                 if (localizable)
                     localizable.enabled = false;
             }
             else
             {
-                str = HH_LocalizationController.Get(createProfileLocalizationId);
+                caption = HH_LocalizationController.Get(createProfileLocalizationId);
                 HH_LocalizableText localizable = label.GetComponent<HH_LocalizableText>();
                 if (localizable)
                     localizable.enabled = true;
             }
 
-            HH_UICurrentProfileToText.SetText(str, label, profileNameBounds);
+            HH_UICurrentProfileToText.SetText(caption, label, profileNameBounds);
         }
     }
 
