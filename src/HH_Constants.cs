@@ -309,14 +309,14 @@ public static class HH_Constants {
 //	it is different for some characters (tailors), because such sprites are extremely large. value of ScaleMultiplierOnSelection
 //	is too subtle in such cases
 	public static float ScaleMultiplierOnSelectionDepended(float maxSize) {
-		float c = ScaleMultiplierOnSelection - 1;
+		float multiplier = ScaleMultiplierOnSelection - 1;
 
 		maxSize = Mathf.Clamp(maxSize, 15, 100);
 
-		c *= 45 / (maxSize + 20) - 0.1f;
+		multiplier *= 45 / (maxSize + 20) - 0.1f;
 
-		++c;
+		++multiplier;
 
-		return c;
+		return multiplier;
 	}
 }
