@@ -39,11 +39,11 @@ public class HH_UIDownloadDlcPopUp : MonoBehaviour {
 	}
 
     void Awake() {
-        stopButton.ButtonPressedEvent += new tk2dButton.ButtonHandlerDelegate(OnClick);
+        stopButton.ButtonPressedEvent += OnClick;
     }
 
     void OnDestroy() {
-        stopButton.ButtonPressedEvent -= new tk2dButton.ButtonHandlerDelegate(OnClick);
+        stopButton.ButtonPressedEvent -= OnClick;
     }
 
 	void Update () {

@@ -57,18 +57,18 @@ public class HH_UIZumaLevelEnd : MonoBehaviour {
 
 	void Start () {
 		foreach (var b in buttons) {
-			b.ButtonPressedEvent += new tk2dButton.ButtonHandlerDelegate (OnButtonPressed);
+			b.ButtonPressedEvent += OnButtonPressed;
 		}
-		BtnContinue.ButtonPressedEvent += new tk2dButton.ButtonHandlerDelegate (OnButtonContinuePressed);
+		BtnContinue.ButtonPressedEvent += OnButtonContinuePressed;
 	}
 	
 	void OnDestroy () {
 		foreach (var b in buttons) {
 			if (b)
-				b.ButtonPressedEvent -= new tk2dButton.ButtonHandlerDelegate (OnButtonPressed);
+				b.ButtonPressedEvent -= OnButtonPressed;
 		}
 		if(BtnContinue)
-			BtnContinue.ButtonPressedEvent -= new tk2dButton.ButtonHandlerDelegate (OnButtonContinuePressed);
+			BtnContinue.ButtonPressedEvent -= OnButtonContinuePressed;
 		CancelInvoke();
 	}
 	
