@@ -52,19 +52,19 @@ public class HH_OtherThread
         // The loop has no exit of its own; only Release ends it.
         while (myThread != null)
         {
-            Action currrentAction = null;
+            Action currentAction = null;
 
             lock (tasks) // lock 을 걸지 않고 작동시 버전에 따라 오류 발생
             {
                 if (tasks.Count > 0)
                 {
-                    currrentAction = tasks.Dequeue();
+                    currentAction = tasks.Dequeue();
                 }
             }
 
             // A queued null is dequeued and handled like an empty queue, so it only adds a 100 ms
             // sleep.
-            if (currrentAction == null)
+            if (currentAction == null)
             {
                 // sleep비용을 줄이기 위해 체크하는 시간간격 늘림
                 Thread.Sleep(sleepTime);
@@ -76,7 +76,7 @@ public class HH_OtherThread
                 // next one still runs.
                 try
                 {
-                    currrentAction();
+                    currentAction();
                 }
                 catch (Exception e)
                 {
