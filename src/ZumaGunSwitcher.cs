@@ -26,7 +26,7 @@ public class ZumaGunSwitcher : MonoBehaviour
             {
                 // Shows only the child named after the colour index ("current" plus the number,
                 // compared in lower case) and hides the others.
-                color.SetActive(color.name.ToLower() == "current" + _currentColor.ToString() ? true : false);
+                color.SetActive(color.name.ToLower() == "current" + _currentColor.ToString());
             }
         }
     }
@@ -42,7 +42,7 @@ public class ZumaGunSwitcher : MonoBehaviour
             _nextColor = value;
             foreach (GameObject color in nextColors)
             {
-                color.SetActive(color.name.ToLower() == "next" + _nextColor.ToString() ? true : false);
+                color.SetActive(color.name.ToLower() == "next" + _nextColor.ToString());
             }
         }
     }
