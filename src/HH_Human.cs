@@ -301,8 +301,7 @@ public class HH_Human : MonoBehaviour {
     }
 
     protected virtual HH_InteractiveObject Dequeue() {
-        HH_InteractiveObject result = objectsQueue.Dequeue();
-        return result;
+        return objectsQueue.Dequeue();
     }
 
     /// <summary>
@@ -430,10 +429,10 @@ public class HH_Human : MonoBehaviour {
                 currentPathingEdge.Vertex2 : currentPathingEdge.Vertex1;
 
             
-            var deltamodify = Mathf.Sqrt((Mathf.Pow(nextPathingVertex.position.x - transform.position.x, 2) + Mathf.Pow(nextPathingVertex.position.y - transform.position.y, 2)));
+            var planarDistance = Mathf.Sqrt((Mathf.Pow(nextPathingVertex.position.x - transform.position.x, 2) + Mathf.Pow(nextPathingVertex.position.y - transform.position.y, 2)));
             // Moves Speed * deltaTime per frame toward the next vertex, normalised by planar xy
             // distance. A zero distance yields no movement.
-            dPos = (deltamodify != 0) ? (nextPathingVertex.position - transform.position) * Speed * Time.deltaTime / deltamodify : Vector3.zero;
+            dPos = (planarDistance != 0) ? (nextPathingVertex.position - transform.position) * Speed * Time.deltaTime / planarDistance : Vector3.zero;
             MoveHumanOnVector(dPos);
 
             float distance = Vector2.Distance(transform.position, currentRelativeVertex.position);
@@ -497,19 +496,19 @@ public class HH_Human : MonoBehaviour {
         if (deltaPosition.x == 0 && deltaPosition.y == 0) {
             return direction;
         }
-        Direction t;
+        Direction result;
         if (deltaPosition.x >= 0) {
             if (deltaPosition.y >= 0) {
-                t = Direction.TopRight;
+                result = Direction.TopRight;
             } else {
-                t = Direction.BottomRight;
+                result = Direction.BottomRight;
             }
         } else if (deltaPosition.y >= 0) {
-            t = Direction.TopLeft;
+            result = Direction.TopLeft;
         } else {
-            t = Direction.BottomLeft;
+            result = Direction.BottomLeft;
         }
-        return t;
+        return result;
     }
 
     /// <summary>
