@@ -58,7 +58,7 @@ public class HH_UIController : MonoBehaviour
 			IsWaitingOffer = true;
 		}
 
-		StartCoroutine(showWaitedMessage());
+		StartCoroutine(ShowWaitedMessageCoroutine());
 	}
 
 	void ShowTextOnInfoPopup(string key)
@@ -66,8 +66,8 @@ public class HH_UIController : MonoBehaviour
 		string info;
 		//Workaround for adding Country to the message.
 		if (key.Contains("+")) {
-			string[] tempStrings = key.Split('+');
-			info = HH_LocalizationController.Get(tempStrings[0]).Replace(tempStrings[1], tempStrings[2]);		
+			string[] parts = key.Split('+');
+			info = HH_LocalizationController.Get(parts[0]).Replace(parts[1], parts[2]);		
 		}
 		else
 			info = HH_LocalizationController.Get(key);
@@ -75,7 +75,7 @@ public class HH_UIController : MonoBehaviour
 		Instance.ShowPopUp(HH_UIScreenState.InfoPopUp).SetParameters(info);
 	}
 
-	IEnumerator showWaitedMessage()
+	IEnumerator ShowWaitedMessageCoroutine()
 	{
 		if (string.IsNullOrEmpty(WaitingMessageKey) && !IsWaitingOffer && !IsWaitingLanguageScreen)
 			yield break;
@@ -122,11 +122,7 @@ public class HH_UIController : MonoBehaviour
 	/// <param name="identifier">Identifiers are HH_UIScreenStateOfferCongratulationsA or B or ExtrasPopUp.</param>
 	public void CallWaitingOffer(HH_UIScreenState identifier)
 	{
-		HH_UIPopUpBase popup;
-		var popupState = identifier == HH_UIScreenState.OfferCongratulationsBPopUp
-			? HH_UIScreenState.OfferCongratulationsBPopUp
-			: identifier;
-		popup = Instance.ShowPopUp(popupState);
+		HH_UIPopUpBase popup = Instance.ShowPopUp(identifier);
 		if (popup)
 			switch (identifier) 	{
 				case HH_UIScreenState.OfferCongratulationsAPopUp:
@@ -547,7 +543,7 @@ public class HH_UIController : MonoBehaviour
 			animatingWindow.sprites = sprites;
 			animatingWindow.labels = labels;
 
-			bool labelsHided = false;
+			bool labelsHidden = false;
 
 			float time = 0;
 			// Real time is used so the fade still runs while the game timescale is zero, as in
@@ -558,18 +554,18 @@ public class HH_UIController : MonoBehaviour
 
 				// On hide, labels are turned off 0.15 s in, because tk2d text is not faded with
 				// the sprites.
-				if (!isShowing && !labelsHided && Time.realtimeSinceStartup > startTime + 0.15f) {
+				if (!isShowing && !labelsHidden && Time.realtimeSinceStartup > startTime + 0.15f) {
 						for (int i = 0; i < labels.Length; i++) {
 							labels[i].gameObject.SetActive(false);
 						}
-						labelsHided = true;
+						labelsHidden = true;
 				}	
 
 				window.transform.localScale = isShowing ? Vector3.Lerp(finalScale, baseScale, time) : Vector3.Lerp(baseScale, finalScale, time);
 				for (int i = 0; i < sprites.Length; i++) {
-					var disalphedClr = sprites[i].color;
-					disalphedClr.a = isShowing ? Mathf.Lerp(0, spritesBaseColor[i].a, time) : Mathf.Lerp(spritesBaseColor[i].a, 0, time);
-					sprites[i].color = disalphedClr;
+					var fadedColor = sprites[i].color;
+					fadedColor.a = isShowing ? Mathf.Lerp(0, spritesBaseColor[i].a, time) : Mathf.Lerp(spritesBaseColor[i].a, 0, time);
+					sprites[i].color = fadedColor;
 				}
 
 				yield return null;
@@ -840,13 +836,13 @@ public class HH_UIController : MonoBehaviour
 	{
 		// These child paths are fixed inside the LoadingScreen prefab. Renaming them breaks the
 		// lookups with a null reference.
-		var target_text = LoadingScreen.transform.Find("Visual/LoadingLevel/Goal_text_2");
-		var target_text_tk2d = target_text.GetComponent<tk2dTextMesh>();
-		target_text_tk2d.text = target.ToString();
+		var targetText = LoadingScreen.transform.Find("Visual/LoadingLevel/Goal_text_2");
+		var targetTextMesh = targetText.GetComponent<tk2dTextMesh>();
+		targetTextMesh.text = target.ToString();
 
-		var star_target_text = LoadingScreen.transform.Find("Visual/LoadingLevel/Star Goal_text_2");
-		var star_target_text_tk2d = star_target_text.GetComponent<tk2dTextMesh>();
-		star_target_text_tk2d.text = starTarget.ToString();
+		var starTargetText = LoadingScreen.transform.Find("Visual/LoadingLevel/Star Goal_text_2");
+		var starTargetTextMesh = starTargetText.GetComponent<tk2dTextMesh>();
+		starTargetTextMesh.text = starTarget.ToString();
 	}
 
 	public void HideLoadingScreen() 
@@ -1052,10 +1048,10 @@ public class HH_UIController : MonoBehaviour
 
 		if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) {
 			// On the upgrade screen Enter is blocked while a tutorial is active.
-			var tutHas = CurrentState == HH_UIScreenState.UpgradeScreen
+			var tutorialRunning = CurrentState == HH_UIScreenState.UpgradeScreen
 				&& HH_TutorialController.Instance && HH_TutorialController.Instance.currentTutorial;
 			
-			if (_currentNavigator && _currentNavigator.Forward && (_currentNavigator.Forward.gameObject.activeInHierarchy) && !tutHas) {
+			if (_currentNavigator && _currentNavigator.Forward && (_currentNavigator.Forward.gameObject.activeInHierarchy) && !tutorialRunning) {
 				_currentNavigator.Forward.SimulateClickImmediately();
 			}
 		}
@@ -1133,20 +1129,20 @@ public class HH_UIController : MonoBehaviour
 		if (letsGoObject) {
 			letsGoObject.SetActive(true);
 			// Wait for "Ready" animation
-			var animatorChilds = letsGoObject.GetComponentsInChildren<Animator>();
+			var animators = letsGoObject.GetComponentsInChildren<Animator>();
 			// Animator-driven intros are waited on per child until they leave the
 			// "levelstart_anim" state. Only the first animator's enabled flag decides which path
 			// is used.
-			if (animatorChilds.Length > 0 && animatorChilds[0].enabled) {
-				foreach (var go in animatorChilds) {				
-					while (go.GetCurrentAnimatorStateInfo (0).IsName ("levelstart_anim")) {
+			if (animators.Length > 0 && animators[0].enabled) {
+				foreach (var animator in animators) {				
+					while (animator.GetCurrentAnimatorStateInfo (0).IsName ("levelstart_anim")) {
 						yield return null;
 					}
 				}				
 			} else {
-				var animationsChilds = letsGoObject.GetComponentsInChildren<HH_Animations>();
-				foreach (var go in animationsChilds)
-					while (go.isPlaying)
+				var animations = letsGoObject.GetComponentsInChildren<HH_Animations>();
+				foreach (var childAnimation in animations)
+					while (childAnimation.isPlaying)
 						yield return null;
 			}
 
