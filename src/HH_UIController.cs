@@ -275,29 +275,29 @@ public class HH_UIController : MonoBehaviour
 	[SerializeField] GameObject LoadingLevelSubscreen;
 	public List<HH_UIScreenState> StatesHistory = new List<HH_UIScreenState>();
 	[SerializeField] HH_UIScreenState _currentState;
-	HH_UINavigator __currentNavigator;
+	HH_UINavigator currentNavigator;
 
-	HH_UINavigator _currentNavigator
+	HH_UINavigator CurrentNavigator
 	{
 		get
 		{
-			return __currentNavigator;
+			return currentNavigator;
 		}
 		set
 		{
 			// When switching navigators, the old dark background is hidden only if the new one has
 			// its own.
-			if (value != __currentNavigator)
+			if (value != currentNavigator)
 			{
 				if (value && value.DarkBackground
-					&& __currentNavigator && __currentNavigator.DarkBackground)
-					__currentNavigator.DarkBackground.SetActive(false);
+					&& currentNavigator && currentNavigator.DarkBackground)
+					currentNavigator.DarkBackground.SetActive(false);
 
 				if (value && value.DarkBackground)
 					value.DarkBackground.SetActive(true);
 			}
 			
-			__currentNavigator = value;
+			currentNavigator = value;
 		}
 	}
 
@@ -352,7 +352,7 @@ public class HH_UIController : MonoBehaviour
 				HH_AudioController.Play("next_window");
 			}
 
-			bool endCycle = false; //Two lines needed to update _currentNavigator
+			bool endCycle = false; //Two lines needed to update CurrentNavigator
 
 			// Screen objects are matched by name, so each child's name must equal an
 			// HH_UIScreenState value exactly. endCycle lets the loop stop only after two matches
@@ -375,7 +375,7 @@ public class HH_UIController : MonoBehaviour
 					}
 
 					if (loading == false) {
-						_currentNavigator = window.GetComponent<HH_UINavigator>();
+						CurrentNavigator = window.GetComponent<HH_UINavigator>();
 
 						if (endCycle) {
 							break;
@@ -653,7 +653,7 @@ public class HH_UIController : MonoBehaviour
 
 		if (state) {
 			state.gameObject.SetActive(true);
-			_currentNavigator = state.GetComponent<HH_UINavigator>();
+			CurrentNavigator = state.GetComponent<HH_UINavigator>();
 		}
 
 		mainMenu = transform.FindChild(HH_UIScreenState.MainMenu.ToString()).gameObject;
@@ -788,7 +788,7 @@ public class HH_UIController : MonoBehaviour
 
 		if (state) {
 			state.gameObject.SetActive(true);
-			_currentNavigator = state.GetComponent<HH_UINavigator>();
+			CurrentNavigator = state.GetComponent<HH_UINavigator>();
 		}
 	}
 
@@ -827,7 +827,7 @@ public class HH_UIController : MonoBehaviour
 
 		// While loading, the setter does not replace the navigator, so Back and Enter act on the
 		// loading screen until HideLoadingScreen.
-		_currentNavigator = LoadingScreen.GetComponent<HH_UINavigator>();
+		CurrentNavigator = LoadingScreen.GetComponent<HH_UINavigator>();
 
 		LoadingLevelSubscreen.SetActive(loadingLevel);
 	}
@@ -1017,17 +1017,17 @@ public class HH_UIController : MonoBehaviour
 			case HH_UIScreenState.Null:
 			case HH_UIScreenState.UpgradeScreen:
 				if (HH_GameController.Instance.UpgradeScreen()) {
-					if (_currentNavigator && _currentNavigator.Back) {
-						_currentNavigator.Back.SimulateClickSound();
+					if (CurrentNavigator && CurrentNavigator.Back) {
+						CurrentNavigator.Back.SimulateClickSound();
 					}
 
 					HH_GameController.Instance.UnloadLevel(true, true);
 				}
 				break;
 			default:
-				if (_currentNavigator) {
-					if (_currentNavigator.Back) {
-						_currentNavigator.Back.SimulateClickImmediately();
+				if (CurrentNavigator) {
+					if (CurrentNavigator.Back) {
+						CurrentNavigator.Back.SimulateClickImmediately();
 					}
 				}
 				else {
@@ -1051,8 +1051,8 @@ public class HH_UIController : MonoBehaviour
 			var tutorialRunning = CurrentState == HH_UIScreenState.UpgradeScreen
 				&& HH_TutorialController.Instance && HH_TutorialController.Instance.currentTutorial;
 			
-			if (_currentNavigator && _currentNavigator.Forward && (_currentNavigator.Forward.gameObject.activeInHierarchy) && !tutorialRunning) {
-				_currentNavigator.Forward.SimulateClickImmediately();
+			if (CurrentNavigator && CurrentNavigator.Forward && (CurrentNavigator.Forward.gameObject.activeInHierarchy) && !tutorialRunning) {
+				CurrentNavigator.Forward.SimulateClickImmediately();
 			}
 		}
 	}
