@@ -93,7 +93,7 @@ public class HH_Wallpaper : MonoBehaviour {
 			}
 			
 			if (permissionGrantedSuccess) {
-				var popup = HH_UIController.Instance.ShowPopUp(HH_UIScreenState.InfoPopUp);
+				HH_UIController.Instance.ShowPopUp(HH_UIScreenState.InfoPopUp);
 				try {
 					WallpaperController.Set(path);
 					ShowWallpaperMessage();
@@ -128,27 +128,23 @@ public class HH_Wallpaper : MonoBehaviour {
 		foreach(string lang in langs) {
 			string extrasDir = wallpaperDirectory + basePath + "Extras_" + lang;
 			if (Directory.Exists(extrasDir)) {
-                basePath = basePath + "Extras_" + lang + "/";
-				return basePath;
+				return basePath + "Extras_" + lang + "/";
 			}
 		}		
 		return string.Empty;
 	}
 	
 	private string GetWallpaperPath(string basePath, int wallpaperNumber) {
-		string wallpaperPath = string.Empty;
-		string w = string.Empty;
+		string collectorsSuffix = string.Empty;
         if (HH_Constants.isCollectors) {
-			w = "_Coll";
+			collectorsSuffix = "_Coll";
 		}
-        string lbase = basePath;
 	    // Yields e.g. "/Extras_<lang>/Android/wallpaper_03_1920x1080.jpg"; collector builds add
 	    // "_Coll" before the size.
-	    basePath = lbase + "Android" + "/wallpaper_0" + wallpaperNumber + w + "_1920x1080";
+	    basePath = basePath + "Android" + "/wallpaper_0" + wallpaperNumber + collectorsSuffix + "_1920x1080";
         basePath = basePath + ".jpg";
-        wallpaperPath = wallpaperDirectory + basePath;
 		
-		return wallpaperPath;
+		return wallpaperDirectory + basePath;
 	}
 	
 	/// <summary>
@@ -156,12 +152,9 @@ public class HH_Wallpaper : MonoBehaviour {
 	/// title.
 	/// </summary>
 	public static string GetWallpaperDirectory() {
-        string dir = string.Empty;
-        AndroidJavaObject mediaPicturesDirectory;
-
         AndroidJavaClass environment = new AndroidJavaClass("android.os.Environment");
-        dir = environment.GetStatic<string>("DIRECTORY_PICTURES");
-        mediaPicturesDirectory = environment.CallStatic<AndroidJavaObject>("getExternalStoragePublicDirectory", dir);
+        string dir = environment.GetStatic<string>("DIRECTORY_PICTURES");
+        AndroidJavaObject mediaPicturesDirectory = environment.CallStatic<AndroidJavaObject>("getExternalStoragePublicDirectory", dir);
         
         string path = mediaPicturesDirectory.Call<string>("getPath");
         return path + "/" + HH_Constants.WindowTitle;
@@ -190,10 +183,10 @@ public class HH_Wallpaper : MonoBehaviour {
 		bool dlcExist = false;
 		if (dlcContainer.state != DlcState.Ready) {
 			// The last pack entry is the one used to start the download when the pack is missing.
-			var loc = HH_UILevelSelect.Packs[HH_UILevelSelect.Packs.Length - 1];
-			dlcExist = loc.CheckDlcExisting();
+			var pack = HH_UILevelSelect.Packs[HH_UILevelSelect.Packs.Length - 1];
+			dlcExist = pack.CheckDlcExisting();
 			if (!dlcExist) {
-				loc.OnClick(null);
+				pack.OnClick(null);
 			}
 		}
 		if (dlcExist == false) {
@@ -253,9 +246,7 @@ public class HH_Wallpaper : MonoBehaviour {
 	}
 	
 	private void GrantPermissionFailed() {
-		string s = "There should me a message about permission failed.";
-		
-		Debug.Log(s);
+		Debug.Log("There should me a message about permission failed.");
 		ShowErrorMessage();
 	}
 	
@@ -268,15 +259,15 @@ public class HH_Wallpaper : MonoBehaviour {
 		if (File.Exists(path)) {
 			var bundle = AssetBundle.CreateFromFile(path);
 			
-			TextAsset ta = (TextAsset)bundle.Load("extras");
-			BinaryReader reader = new BinaryReader(new MemoryStream(ta.bytes, false));
+			TextAsset extras = (TextAsset)bundle.Load("extras");
+			BinaryReader reader = new BinaryReader(new MemoryStream(extras.bytes, false));
 			
 			int count = reader.ReadInt32();
 			string wpPath = GetWallpaperDirectory();
 			// Normalized root with one trailing slash, used to reject entries that resolve outside
 			// the wallpaper folder.
 			string wpRoot = Path.GetFullPath(wpPath).Replace('\\', '/').TrimEnd('/') + "/";
-			AndroidJavaClass ac = new AndroidJavaClass("android.media.MediaScannerConnection");
+			AndroidJavaClass mediaScanner = new AndroidJavaClass("android.media.MediaScannerConnection");
 			for (int i = 0; i < count; i++) {
 				try {
 				string filePath = wpPath + "/" + reader.ReadString();
@@ -295,7 +286,7 @@ public class HH_Wallpaper : MonoBehaviour {
 				File.WriteAllBytes(filePath, data);
 					
 				// Registers the new file with the media scanner so gallery apps see it.
-				ac.CallStatic("scanFile", AdSystemBridge.currentActivity, new string[] { filePath }, null, null);
+				mediaScanner.CallStatic("scanFile", AdSystemBridge.currentActivity, new string[] { filePath }, null, null);
 				} catch (System.Exception ex) {
 					Debug.LogException(ex);
 					reader.Close();
