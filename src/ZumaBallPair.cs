@@ -31,14 +31,14 @@ public class ZumaBallPair : ZumaRaycastable {
 	private Transform firstBall {get { return CurrBalls.firstBall; }}
 	private Transform secondBall {get { return CurrBalls.secondBall; }}
 	
-	private Vector3 allFirstBalls 
+	private Vector3 firstBallPosition 
 	{
 		set 
 		{
 			CurrBalls.firstBall.position = value;
 		}
 	}
-	private Vector3 allSecondBalls 
+	private Vector3 secondBallPosition 
 	{
 		set 
 		{
@@ -63,22 +63,20 @@ public class ZumaBallPair : ZumaRaycastable {
 		CurrBalls.active = true;
 		
 		 // Snap to the path on start; Update only eases toward it.
-		 allFirstBalls = ZumaController.instance.Interpolate(position, 0);
-		 allSecondBalls = ZumaController.instance.Interpolate(position, 1);
+		 firstBallPosition = ZumaController.instance.Interpolate(position, 0);
+		 secondBallPosition = ZumaController.instance.Interpolate(position, 1);
 	}
 
 	void Update () {
-		Vector3 pos = transform.position;
-		
 		// Eases by deltaTime*10: about a sixth of the gap per frame at 60 fps.
-		allFirstBalls = Vector3.Lerp(firstBall.position, ZumaController.instance.Interpolate(position, 0), Time.deltaTime * 10);
-		allSecondBalls = Vector3.Lerp(secondBall.position, ZumaController.instance.Interpolate(position, 1), Time.deltaTime * 10);
+		firstBallPosition = Vector3.Lerp(firstBall.position, ZumaController.instance.Interpolate(position, 0), Time.deltaTime * 10);
+		secondBallPosition = Vector3.Lerp(secondBall.position, ZumaController.instance.Interpolate(position, 1), Time.deltaTime * 10);
 	}
 	
 	public void GrowHitzone(float coef)
 	{
-		SphereCollider[] s = GetComponentsInChildren<SphereCollider>();
-		foreach(SphereCollider col in s)
+		SphereCollider[] colliders = GetComponentsInChildren<SphereCollider>();
+		foreach(SphereCollider col in colliders)
 		{
 			// Compounds: two calls with 2 give four times the radius.
 			col.radius *= coef;
@@ -112,21 +110,21 @@ public class ZumaBallPair : ZumaRaycastable {
 		ZumaController.instance.CheckForGameEnd();
 	}
 
-    private void SetupDestroyParticle(Transform tBall)
+    private void SetupDestroyParticle(Transform ball)
     {
-        GameObject particle  = HF_Particles.Spawn("OnZumaBallDestroy", tBall, false);
+        GameObject particle  = HF_Particles.Spawn("OnZumaBallDestroy", ball, false);
         particle.transform.parent = ZumaController.instance.toDestroyParent;
-        foreach (ParticleSystem c in particle.GetComponentsInChildren<ParticleSystem>())
+        foreach (ParticleSystem system in particle.GetComponentsInChildren<ParticleSystem>())
         {
-           c.startColor  = CurrBalls.color.color;
+           system.startColor  = CurrBalls.color.color;
         }        
     }
 
-	public override void OnRaycast (int t)
+	public override void OnRaycast (int colorType)
 	{
-        if (Type != t)
+        if (Type != colorType)
         {
-			Type = t;
+			Type = colorType;
 			HH_AudioController.Play(ZumaController.instance.Ball_Swap_Color, false, 0f);
 		}
 	}
