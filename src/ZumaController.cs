@@ -385,7 +385,7 @@ public class ZumaController : MonoBehaviour
         lazerPointer.Hide();
     }
 
-    void LocalizationPoint()
+    void UpdatePointsText()
     {
         //text-information about current level's score
         if (_pointsText != null)
@@ -511,17 +511,17 @@ public class ZumaController : MonoBehaviour
     {
         // Splits the distance into a sample index and a fraction between two samples; with
         // pathStep 4, distance 10 gives index 2 and fraction 0.5.
-        int curveStep1 = (int)(distance / pathStep);
+        int sampleIndex = (int)(distance / pathStep);
         float inCurveDistance = distance % pathStep;
         float stepDelta = inCurveDistance / pathStep;
         // Distances at or beyond the last sample clamp to the final point, so balls past the end
         // of the path stay at its last point.
-        if (curveStep1 + 1 >= curvePoints[pathIndex].Length)
+        if (sampleIndex + 1 >= curvePoints[pathIndex].Length)
         {
             return curvePoints[pathIndex][curvePoints[pathIndex].Length - 1];
         }
 
-        return Vector3.Lerp(curvePoints[pathIndex][curveStep1], curvePoints[pathIndex][curveStep1 + 1], stepDelta);
+        return Vector3.Lerp(curvePoints[pathIndex][sampleIndex], curvePoints[pathIndex][sampleIndex + 1], stepDelta);
     }
 
     ZumaBallPair CreateBall()
@@ -583,9 +583,9 @@ public class ZumaController : MonoBehaviour
             // A pair that spawns within 1.5 spacings of its neighbour joins the cluster instead of
             // rolling on its own.
             bool clusterCreating = firstListItem != null && (firstListItem.Value.position <= minBallDistance * 1.5f);
-            ZumaBallPair firstBall = CreateBall();
-            firstBall.attachedToNext = clusterCreating;
-            firstBall.transform.parent = transform;
+            ZumaBallPair newPair = CreateBall();
+            newPair.attachedToNext = clusterCreating;
+            newPair.transform.parent = transform;
             counter++;
         }
     }
@@ -600,7 +600,7 @@ public class ZumaController : MonoBehaviour
         }
     }
 
-    void OnPauseClick(tk2dButton whatever)
+    void OnPauseClick(tk2dButton button)
     {
         HH_PauseController.Instance.PauseGame();
     }
@@ -612,7 +612,7 @@ public class ZumaController : MonoBehaviour
         {
             gunRoot.transform.localRotation = Quaternion.Lerp(gunRoot.transform.localRotation, _gun_rotation, 5 * Time.deltaTime);
         }
-        LocalizationPoint();
+        UpdatePointsText();
         slowMotionUsedInThisFrame = false;
         lazerPointer.Hide();
         // Input and movement stop while time is nearly frozen, such as during the pause menu.
@@ -638,7 +638,7 @@ public class ZumaController : MonoBehaviour
         MoveBalls();
         bool touched = false;
         var mousePos = GetMouse(ref touched);
-        var direction2 = (Vector2)mousePos - (Vector2)gunRoot.position;
+        var aimDirection = (Vector2)mousePos - (Vector2)gunRoot.position;
         // Taps outside the lens circle do not fire, although the aim direction is still computed.
         if (((Vector2)mousePos - lensCenter).sqrMagnitude >= lensRadius*lensRadius)
         {
@@ -656,11 +656,10 @@ public class ZumaController : MonoBehaviour
         }
 
         RaycastHit hitInfo;
-        bool hitResult = false;
-        var raycastResult = RaycastResult(direction2, out hitInfo);
-        hitResult = raycastResult != null;
+        var raycastResult = RaycastResult(aimDirection, out hitInfo);
+        bool hitResult = raycastResult != null;
         // With no hit, the beam is drawn 1500 units along the aim direction.
-        Vector3 laserEndpoint = hitResult ? hitInfo.point : (shootPoint.position + (Vector3)direction2.normalized * 1500);
+        Vector3 laserEndpoint = hitResult ? hitInfo.point : (shootPoint.position + (Vector3)aimDirection.normalized * 1500);
 
         if (ZumaLaser.lazersCount <= 0 && Time.realtimeSinceStartup > nextFireTime && zumaGameState == GameState.Game)
         {
@@ -748,12 +747,12 @@ public class ZumaController : MonoBehaviour
         }
 
         float points, maxPoints = 0;
-        int tempType;
+        int savedType;
         
         ZumaBallPair result = maybeRaycastedBalls[0];
         foreach (ZumaBallPair neighbour in maybeRaycastedBalls)
         {
-            tempType = neighbour.Type;
+            savedType = neighbour.Type;
             // Each candidate is recoloured temporarily to score the resulting run, and its colour
             // is restored afterwards.
             neighbour.OnRaycast(ZumaGunSwitcher.instance.currentType);
@@ -764,7 +763,7 @@ public class ZumaController : MonoBehaviour
                 maxPoints = points;
                 result = neighbour;
             }
-            neighbour.Type = tempType;
+            neighbour.Type = savedType;
         }
 
         return result;
@@ -788,15 +787,15 @@ public class ZumaController : MonoBehaviour
 
 	void MoveBalls()
 	{
-        LinkedListNode<ZumaBallPair> firstListItem = balls.First;
+        LinkedListNode<ZumaBallPair> listItem = balls.First;
         float moveStep = moveSpeed * Time.deltaTime;
-        if (firstListItem != null && !slowMotion)
+        if (listItem != null && !slowMotion)
         {
             if (!thereAreMovingBack)
             {
                 // Only the head pair is advanced; the others are positioned behind it in the loop
                 // below. Movement stops while any gap is closing backwards.
-                firstListItem.Value.position += moveStep;
+                listItem.Value.position += moveStep;
             }
         }
         else
@@ -810,58 +809,58 @@ public class ZumaController : MonoBehaviour
         }
         thereAreOutOfRange = false;
         thereAreMovingBack = false;
-        if (firstListItem.Value.position >= pathLen)
+        if (listItem.Value.position >= pathLen)
         {
             thereAreOutOfRange = true;
-            firstListItem.Value.destroyNextStep = true;
+            listItem.Value.destroyNextStep = true;
         }
-        while (firstListItem.Next != null)
+        while (listItem.Next != null)
         {
-            ZumaBallPair prev = firstListItem.Value;
-            firstListItem = firstListItem.Next;
+            ZumaBallPair prev = listItem.Value;
+            listItem = listItem.Next;
             if (!prev.attachedToNext)
             {
                 // Two pairs within one spacing lock together, and a colour match at the join is
                 // tested immediately for a run.
-                if (firstListItem.Value.position - prev.position <= minBallDistance)
+                if (listItem.Value.position - prev.position <= minBallDistance)
                 {
                     //positioning into cluster
                     prev.attachedToNext = true;
-                    if (prev.Type == firstListItem.Value.Type)
+                    if (prev.Type == listItem.Value.Type)
                     {
-                        TestBall(firstListItem.Value);
+                        TestBall(listItem.Value);
                     }
                 }
             }
             if (prev.attachedToNext)
             {
                 //LEGO cluster !!!!
-                firstListItem.Value.position = prev.position + minBallDistance;
+                listItem.Value.position = prev.position + minBallDistance;
             }
             else
             {
-                if (prev.Type == firstListItem.Value.Type)
+                if (prev.Type == listItem.Value.Type)
                 {
                     // A detached pair pulls back at twice the forward speed toward a same-coloured
                     // neighbour, closing the gap left by a removed run.
-                    firstListItem.Value.position -= moveStep * 2;
+                    listItem.Value.position -= moveStep * 2;
                     thereAreMovingBack = true;
                 }
             }
 
             // Trailing pairs are flagged only one frame's movement past the end, giving them a
             // margin over the head.
-            if (firstListItem.Value.position >= pathLen + moveStep)
+            if (listItem.Value.position >= pathLen + moveStep)
             {
                 thereAreOutOfRange = true;
-                firstListItem.Value.destroyNextStep = true;
+                listItem.Value.destroyNextStep = true;
             }
         }
 
-        if (!onLevelFailedFired && firstListItem.Value.position >= pathLen)
+        if (!onLevelFailedFired && listItem.Value.position >= pathLen)
         {
             thereAreOutOfRange = true;
-            firstListItem.Value.destroyNextStep = true;
+            listItem.Value.destroyNextStep = true;
         }
 	}
 
