@@ -23,8 +23,8 @@ public class Saves {
 	GCHandle? listenerRef;
 	
 	[DllImport ("AdSystem_Android_Bridge", EntryPoint="Saves_Callbacks")]
-	static extern void Saves_Callbacks(AdSystemOnSavesModuleReady c1, AdSystemOnPlayerConnect c2, AdSystemOnPlayerDisconnect c3,
-		AdSystemOnPlayerConnectionError c4, AdSystemOnSavesConnectionError c5, AdSystemOnSavesConflict c6, AdSystemOnSavesStateChange c7);
+	static extern void Saves_Callbacks(AdSystemOnSavesModuleReady onSavesModuleReady, AdSystemOnPlayerConnect onPlayerConnect, AdSystemOnPlayerDisconnect onPlayerDisconnect,
+		AdSystemOnPlayerConnectionError onPlayerConnectionError, AdSystemOnSavesConnectionError onSavesConnectionError, AdSystemOnSavesConflict onSavesConflict, AdSystemOnSavesStateChange onSavesStateChange);
 	
 	/// <summary>
 	/// Registers the static callbacks once per type, before any instance exists, so the native side
