@@ -1,9 +1,5 @@
 using UnityEngine;
 
-#region
-
-#endregion
-
 public class HH_ProfileDeleteButton : MonoBehaviour
 {
     private tk2dButton button;
