@@ -94,13 +94,13 @@ public class BezierCurve : MonoBehaviour
 	{
 		// Wraps dist into [0, Length), so negative or overshooting distances loop around.
 		dist = Mathf.Repeat(dist, _length);
-		int j = 0;
+		int startIndex = 0;
 		// The search resumes from the cached segment when dist grows, so forward sampling is
 		// cheap; a smaller dist restarts at 0.
 		if (lastDist < dist)
-			{ j = lastIndex; }
+			{ startIndex = lastIndex; }
 		lastDist = dist;
-		for(int i = j ; i < Segments.Length; i++)
+		for(int i = startIndex ; i < Segments.Length; i++)
 		{
 			BezierCurveSegment s = Segments[i];			
 			
@@ -108,8 +108,8 @@ public class BezierCurve : MonoBehaviour
 			{
 				lastIndex = i;
 				// For example, dist 5 in a segment with beforeLen 3 and length 5 gives t = 0.4.
-				float segment_t = ( dist - s.beforeLen ) / s.length;
-				return s.GetInterpolatedPoint(segment_t);
+				float segmentT = ( dist - s.beforeLen ) / s.length;
+				return s.GetInterpolatedPoint(segmentT);
 			}
 		}
 		
@@ -120,21 +120,20 @@ public class BezierCurve : MonoBehaviour
 	private void GetSegmentAndT(float dist , out int segmentIndex , out float segmentT )
 	{
 		dist = Mathf.Repeat(dist, _length);
-		int j = 0;
+		int startIndex = 0;
 		if (lastDist < dist)
-			{ j = lastIndex; }
+			{ startIndex = lastIndex; }
 		lastDist = dist;
-		for(int i = j ; i < Segments.Length; i++)
+		for(int i = startIndex ; i < Segments.Length; i++)
 		{
 			BezierCurveSegment s = Segments[i];			
 			
 			if( dist <= s.fullLen )
 			{
 				lastIndex = i;
-				float segment_t = ( dist - s.beforeLen ) / s.length;
 				
 				segmentIndex = i;
-				segmentT = segment_t;
+				segmentT = ( dist - s.beforeLen ) / s.length;
 				return;
 			}
 		}
@@ -178,8 +177,8 @@ public class BezierCurve : MonoBehaviour
 			
 			if( dist <= nextLenSum )
 			{
-				float segment_t = ( dist - lenSum ) / Segments[i].length;
-				Segments[i].GetInterpolatedValues(segment_t, out pos, out vel, out acc);
+				float segmentT = ( dist - lenSum ) / Segments[i].length;
+				Segments[i].GetInterpolatedValues(segmentT, out pos, out vel, out acc);
 				return;
 			}
 		}
@@ -205,8 +204,8 @@ public class BezierCurve : MonoBehaviour
 			
 			if( dist <= nextLenSum )
 			{
-				float segment_t = ( dist - lenSum ) / Segments[i].length;
-				Segments[i].GetInterpolatedValues(segment_t, out pos, out vel);
+				float segmentT = ( dist - lenSum ) / Segments[i].length;
+				Segments[i].GetInterpolatedValues(segmentT, out pos, out vel);
 				return;
 			}
 		}
@@ -282,9 +281,7 @@ public class BezierCurve : MonoBehaviour
 		
 		//if the curve is closed don't draw last point, because it's the same as the first point thus causing a glitch
 		//else, draw last point form last serction, becase in above code last section didn't end with last point
-		if(IsClosed)
-		{}
-		else
+		if(!IsClosed)
 			{ pList[pList.Count - 1] = Segments[Segments.Length - 1].GetInterpolatedPoint(1f); }
 
 		return pList.ToArray();
@@ -343,20 +340,20 @@ public class BezierCurve : MonoBehaviour
 			
 			const float divisor = 3f;
 			
-			Vector3 vecToForwardPoint = Vector3.Lerp( p.Pos , before.Pos , 1f/divisor );
-			Vector3 vecToBackwardPoint= Vector3.Lerp( p.Pos , next.Pos , 1f/divisor );
+			Vector3 towardBefore = Vector3.Lerp( p.Pos , before.Pos , 1f/divisor );
+			Vector3 towardNext= Vector3.Lerp( p.Pos , next.Pos , 1f/divisor );
 			
 			if(p.isSmooth)
 			{
 				// A smooth point keeps both handles on one line, parallel to the line between the
 				// two third-points, and keeps their lengths.
-				Vector3 dir = vecToBackwardPoint - vecToForwardPoint; 
-				Vector3 vecF = p.Pos - vecToForwardPoint;
-				Vector3 vecB = p.Pos - vecToBackwardPoint;
+				Vector3 dir = towardNext - towardBefore; 
+				Vector3 fromBefore = p.Pos - towardBefore;
+				Vector3 fromNext = p.Pos - towardNext;
 				
 				// Handles are stored in the point's local space.
-				p.forwardPoint =  p.transform.worldToLocalMatrix.MultiplyPoint( p.Pos + dir.normalized * vecB.magnitude) ;
-				p.backwardPoint =  p.transform.worldToLocalMatrix.MultiplyPoint(p.Pos - dir.normalized * vecF.magnitude ) ;
+				p.forwardPoint =  p.transform.worldToLocalMatrix.MultiplyPoint( p.Pos + dir.normalized * fromNext.magnitude) ;
+				p.backwardPoint =  p.transform.worldToLocalMatrix.MultiplyPoint(p.Pos - dir.normalized * fromBefore.magnitude ) ;
 			}
 			else
 			{
