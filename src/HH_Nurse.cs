@@ -82,7 +82,7 @@ public class HH_Nurse : HH_Human {
             base.direction = value;
 
             //выполняю эти проверки только если выставил направление после Instance = this в Awake
-            foreach (var tray_sprite in traySprites) { if (tray_sprite == null) return; }
+            foreach (var traySprite in traySprites) { if (traySprite == null) return; }
             
             if (value == Direction.BottomRight) {
                 TrayGameObject.transform.localPosition = HH_Constants.nurseItemAnchorPositionBottomRight;
@@ -140,9 +140,8 @@ public class HH_Nurse : HH_Human {
         }
         
         trayMeshes.Clear();
-        Helper_nurse_anchor[] helper_nurse_anchors = GetComponentsInChildren<Helper_nurse_anchor>(true);
-        foreach (Helper_nurse_anchor item in helper_nurse_anchors) {
-            GameObject mesh = item.transform.GetChild(0).gameObject;
+        foreach (Helper_nurse_anchor anchor in GetComponentsInChildren<Helper_nurse_anchor>(true)) {
+            GameObject mesh = anchor.transform.GetChild(0).gameObject;
             trayMeshes.Add(mesh);
             HF_QualityManager.SetShaderOnObject(mesh.GetComponentInChildren<Renderer>());
         }
@@ -178,20 +177,19 @@ public class HH_Nurse : HH_Human {
     #region position and direction managment
 
     protected override bool Interact(HH_InteractiveObject obj) {
-        HH_InteractiveObjectBase curp = obj;
-        Type type = curp.GetType();
+        Type type = obj.GetType();
 
         bool interactionSuccess;
         bool interactionFreeze;
         // Only nurse and combo objects take part. Any other type counts as done with no effect.
         if (type.IsSubclassOf(typeof(HH_NurseInteractiveObject)) || type == typeof(HH_NurseInteractiveObject)) {
-            HH_NurseInteractiveObject curpp = (HH_NurseInteractiveObject) curp;
-            interactionSuccess = curpp.OnNurseInteraction();
-            interactionFreeze = curpp.InteractionFreeze();
+            HH_NurseInteractiveObject nurseObject = (HH_NurseInteractiveObject) obj;
+            interactionSuccess = nurseObject.OnNurseInteraction();
+            interactionFreeze = nurseObject.InteractionFreeze();
         } else if (type.IsSubclassOf(typeof(HH_ComboInteractiveObject)) || type == typeof(HH_ComboInteractiveObject)) {
-            HH_ComboInteractiveObject curpp = (HH_ComboInteractiveObject) curp;
-            interactionSuccess = curpp.OnNurseInteraction();
-            interactionFreeze = curpp.InteractionFreeze();
+            HH_ComboInteractiveObject comboObject = (HH_ComboInteractiveObject) obj;
+            interactionSuccess = comboObject.OnNurseInteraction();
+            interactionFreeze = comboObject.InteractionFreeze();
         } else {
             return true;
         }
@@ -230,8 +228,8 @@ public class HH_Nurse : HH_Human {
             // A bed with an active item or analysis order skips the failure sound. The freeze and
             // animation above still apply.
             if (obj.GetType() == typeof(HH_Bed)) {
-                HH_Bed cur = (HH_Bed) obj;
-                if ((cur.state == HH_Bed.BedState.Order && cur.ItemOrderActive()) || cur.AnalysisOrderActive())
+                HH_Bed bed = (HH_Bed) obj;
+                if ((bed.state == HH_Bed.BedState.Order && bed.ItemOrderActive()) || bed.AnalysisOrderActive())
                     return false;
             }
 
@@ -272,9 +270,9 @@ public class HH_Nurse : HH_Human {
     }
     
     protected override HH_InteractiveObject Dequeue() {
-        HH_InteractiveObject c = base.Dequeue();
+        HH_InteractiveObject dequeued = base.Dequeue();
         HH_UITaskVisualizer.Instance.SetTasks(objectsQueue.ToArray());
-        return c;
+        return dequeued;
     }
 
     /// <summary>
@@ -469,8 +467,7 @@ public class HH_Nurse : HH_Human {
     }
 
     public List<string> GetItemsInInventory() {
-        List<string> items = inventory.ConvertAll(item => item.ID);
-        return items;
+        return inventory.ConvertAll(item => item.ID);
     }
 
     public bool InventoryNotFull() {
@@ -768,7 +765,7 @@ public class HH_Nurse : HH_Human {
     
     private void ShowTrays(bool show) {
         TrayGameObject.SetActive(show);
-        foreach (GameObject tray_mesh in trayMeshes) tray_mesh.SetActive(show);
+        foreach (GameObject trayMesh in trayMeshes) trayMesh.SetActive(show);
     }
 
     private void StabilizeTray(bool activeStabilize) {
