@@ -107,7 +107,7 @@ public class HH_UIUpgrade : MonoBehaviour
 
 	private Vector3 endTextPos;
 
-	private Transform messBack;
+	private Transform popUpBackground;
 
 	private Transform Coin;
 
@@ -115,8 +115,7 @@ public class HH_UIUpgrade : MonoBehaviour
 
 	void Start()
 	{
-		Transform[] tr = gameObject.GetComponentsInChildren<Transform>(true);
-		foreach(Transform t in tr)
+		foreach(Transform t in gameObject.GetComponentsInChildren<Transform>(true))
 		{
 			switch(t.name)
 			{
@@ -131,10 +130,10 @@ public class HH_UIUpgrade : MonoBehaviour
 				t.gameObject.SetActive(false);
 				break;
 			case("PopUp_Background"):
-				messBack = t;
+				popUpBackground = t;
 				endBackScale = t.localScale;
 				endBackPos = t.position;
-				messBack.parent = transform;
+				popUpBackground.parent = transform;
 				break;
 			case("Coins"):
 				Coin = t;
@@ -167,7 +166,7 @@ public class HH_UIUpgrade : MonoBehaviour
 		// Background grows vertically from zero height, starting at the label's row.
 		startBackScale = new Vector3(1f, 0f, 1f);
 		startBackPos = new Vector3(endBackPos.x, labelM.transform.position.y, endBackPos.z);
-		messBack.gameObject.SetActive(false);
+		popUpBackground.gameObject.SetActive(false);
 	}
 
 	private Vector3 AbsoluteToLocal(Vector3 absolute, Transform parentToLocal)
@@ -237,8 +236,8 @@ public class HH_UIUpgrade : MonoBehaviour
 
 	private void ScaleBackground(float param)
 	{
-		messBack.localScale = Vector3.Lerp(startBackScale, endBackScale, param);
-		messBack.position = Vector3.Lerp(startBackPos, endBackPos, param);
+		popUpBackground.localScale = Vector3.Lerp(startBackScale, endBackScale, param);
+		popUpBackground.position = Vector3.Lerp(startBackPos, endBackPos, param);
 	}
 
 	private IEnumerator AnimateScale(bool toOpen, float time, ScaleFunc scale)
@@ -305,7 +304,7 @@ public class HH_UIUpgrade : MonoBehaviour
 
 			float timeToOpen = HH_Constants.UpgradeLabelOpenTime / 2f;
 			yield return StartCoroutine(AnimateScale(true, timeToOpen, ScaleLabel));
-			messBack.gameObject.SetActive(true);
+			popUpBackground.gameObject.SetActive(true);
 			yield return StartCoroutine(AnimateScale(true, timeToOpen, ScaleBackground));
 			
 			opened = true;
@@ -370,7 +369,7 @@ public class HH_UIUpgrade : MonoBehaviour
 			float timeToClose = HH_Constants.UpgradeLabelCloseTime / 2f;
 			yield return StartCoroutine(AnimateScale(false, timeToClose, ScaleBackground));
 
-			messBack.gameObject.SetActive(false);
+			popUpBackground.gameObject.SetActive(false);
 			yield return StartCoroutine(AnimateScale(false, timeToClose, ScaleLabel));
 			openedWindow --;
 		}
@@ -498,11 +497,11 @@ public class HH_UIUpgrade : MonoBehaviour
 		}
 	}
 
-	public void ForceUpgradeToMax(bool reverce)
+	public void ForceUpgradeToMax(bool reverse)
 	{
-		if(reverce)
+		if(reverse)
 		{
-			// reverce true marks this upgrade as not maxed; false drops it from that list.
+			// reverse true marks this upgrade as not maxed; false drops it from that list.
 			if(!HH_UpgradeController.Instance.NotMaxUpgrade.Contains(this))
 			{
 				HH_UpgradeController.Instance.NotMaxUpgrade.Add(this);
@@ -555,7 +554,7 @@ public class HH_UIUpgrade : MonoBehaviour
 			particle.transform.position -= new Vector3(0, 0, -1);
 
 		//achievement stuff
-		bool AllOfOneLocation = (HH_UpgradeController.Instance.NotMaxUpgrade.Count == 0);
+		bool allOfOneLocation = (HH_UpgradeController.Instance.NotMaxUpgrade.Count == 0);
 
 		foreach (HH_Achievement ach in HH_AchievementsController.Instance.achievements)
 		{
@@ -574,7 +573,7 @@ public class HH_UIUpgrade : MonoBehaviour
 					if(currentLevel == maxLevel - 1) ach.Progress++;
 					break;
 				case HH_AchievementsController.AchievementIDs.AllUpgradesInALocation:
-					if(AllOfOneLocation) ach.Progress++;
+					if(allOfOneLocation) ach.Progress++;
 				break;
 			}
 		}
