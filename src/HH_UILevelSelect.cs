@@ -85,7 +85,7 @@ public class HH_UILevelSelect : MonoBehaviour {
 	/// </summary>
 	public void Init(){
 		
-		var maxExistLocation = 0;
+		var lastUnlockedLocation = 0;
 		for( int i =0; i < Locations.Length; i++) {
 			if(Locations[i].transform.parent.gameObject.activeSelf) {
 				
@@ -95,7 +95,7 @@ public class HH_UILevelSelect : MonoBehaviour {
 					&& HH_ProfileController.Instance.CurrentProfile.IsLocationBought(i);
 				if (isUnlocked) {
 					// find last unlocked location
-					maxExistLocation = i;
+					lastUnlockedLocation = i;
 					Locations[i].Enable();
 				}
 				else {
@@ -105,11 +105,11 @@ public class HH_UILevelSelect : MonoBehaviour {
 		}
 		
 		// activate last unlocked location
-		Locations[maxExistLocation].Activate();
+		Locations[lastUnlockedLocation].Activate();
 		
 		// Forces the activated location to show as unlocked even if it was index 0 and failed the
 		// checks above.
-		Locations[maxExistLocation].Unlocked = true;
+		Locations[lastUnlockedLocation].Unlocked = true;
 		
 		initialized = true;
 		// Reset so the next OnEnable checks cutscenes again and no stale activation is replayed.
