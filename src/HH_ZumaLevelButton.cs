@@ -61,16 +61,16 @@ public class HH_ZumaLevelButton : MapElement
 	public override void Enable()
 	{
 		base.Enable();
-		Set();
+		ShowButtonState();
 	}
 	
 	public override void Disable()
 	{
 		base.Disable();
-		Set();
+		ShowButtonState();
 	}
 	
-	private void Set()
+	private void ShowButtonState()
 	{
 		if (activeButton)
 		{
