@@ -76,8 +76,7 @@ public class HH_InteractionController : MonoBehaviour {
 
     public void RemoveOrderedItem(string itemID)
     {
-        bool result = orderedItems.Remove(itemID);
-        if (result == true)
+        if (orderedItems.Remove(itemID))
         {
             Debug.Log("Removed order for " + itemID);
         }
@@ -179,7 +178,7 @@ public class HH_InteractionController : MonoBehaviour {
         get {
             // Uses Unity's overloaded null check, so a destroyed dragged object counts as not
             // dragging.
-            return Dragging == null ? false : true;
+            return Dragging != null;
         }
     }
 
@@ -338,7 +337,7 @@ public class HH_InteractionController : MonoBehaviour {
 		        {
 		        	// Child hit areas hand the drop over to the receiver component on their
 		        	// parent.
-		        	hitReceiver = ((HH_RedirectClickToParent)hitInteractable).transform.parent.GetComponent<HH_PatientReceiver>();
+		        	hitReceiver = hitInteractable.transform.parent.GetComponent<HH_PatientReceiver>();
 		        }
             }
 
@@ -452,7 +451,7 @@ public class HH_InteractionController : MonoBehaviour {
 		        }
 		        else if (hitInteractable is HH_RedirectClickToParent)
 		        {
-		        	hitReceiver = ((HH_RedirectClickToParent)hitInteractable).transform.parent.GetComponent<HH_PatientReceiver>();
+		        	hitReceiver = hitInteractable.transform.parent.GetComponent<HH_PatientReceiver>();
 		        }
 			}
 			// Hovering over a clean empty bed without dragging lets the bed react, for example
