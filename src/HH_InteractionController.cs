@@ -675,11 +675,11 @@ public class HH_InteractionController : MonoBehaviour {
     public List<HH_OrderInfo> GetCurrentItemOrderInfos()
     {
         List<HH_OrderInfo> orderInfos = new List<HH_OrderInfo>();       
-        foreach (HH_InteractiveObject beds in HH_InteractiveObject.Interactables)
+        foreach (HH_InteractiveObject interactable in HH_InteractiveObject.Interactables)
         {
-            if (beds.GetType() == typeof(HH_Bed))
+            if (interactable.GetType() == typeof(HH_Bed))
             {
-                HH_Bed bed = (HH_Bed)beds;
+                HH_Bed bed = (HH_Bed)interactable;
                 foreach (HH_Order order in bed.currentOrders)
                 {
                     if (order.orderType == HH_Order.OrderType.Item)
@@ -701,11 +701,11 @@ public class HH_InteractionController : MonoBehaviour {
     {
         List<string> prerequisiteItems = new List<string>();
 
-        foreach (HH_InteractiveObject conveyors in HH_InteractiveObject.Interactables)
+        foreach (HH_InteractiveObject interactable in HH_InteractiveObject.Interactables)
         {
-            if (conveyors.GetType() == typeof(HH_Converter) || conveyors.GetType() == typeof(HH_ConverterLab))
+            if (interactable.GetType() == typeof(HH_Converter) || interactable.GetType() == typeof(HH_ConverterLab))
             {
-                foreach (HH_ConverterResult element in ((HH_Converter)conveyors).Conversions)
+                foreach (HH_ConverterResult element in ((HH_Converter)interactable).Conversions)
                 {
                     if (element.resultItem == null)
                     {
@@ -740,11 +740,11 @@ public class HH_InteractionController : MonoBehaviour {
 
     public bool IsAnyBedClean()
     {
-        foreach (HH_InteractiveObject beds in HH_InteractiveObject.Interactables)
+        foreach (HH_InteractiveObject interactable in HH_InteractiveObject.Interactables)
         {
-            if (beds.GetType() == typeof(HH_Bed))
+            if (interactable.GetType() == typeof(HH_Bed))
             {
-                HH_Bed bed = beds as HH_Bed;
+                HH_Bed bed = interactable as HH_Bed;
                 // A clean bed counts only while empty; IsAnyBedFree ignores the clean state.
                 if (bed.state == HH_Bed.BedState.Clean && bed.currentPatient == null)
                 {
@@ -758,11 +758,11 @@ public class HH_InteractionController : MonoBehaviour {
 
     public bool IsAnyBedFree()
     {
-        foreach (HH_InteractiveObject beds in HH_InteractiveObject.Interactables)
+        foreach (HH_InteractiveObject interactable in HH_InteractiveObject.Interactables)
         {
-            if (beds.GetType() == typeof(HH_Bed))
+            if (interactable.GetType() == typeof(HH_Bed))
             {
-                HH_Bed bed = beds as HH_Bed;
+                HH_Bed bed = interactable as HH_Bed;
                 if (bed.currentPatient == null)
                 {
                     return true;
