@@ -385,7 +385,6 @@ public class HH_Cabinet : HH_ComboInteractiveObject
         {
             if (WorkFinishedAnimation)
                 WorkFinishedAnimation.Stop();
-            bool startedCooldown = false;
 
             // Healing
             if (cabinetType == CabinetType.Medomatic || cabinetType == CabinetType.UniqueSpecialRoom)
@@ -426,8 +425,7 @@ public class HH_Cabinet : HH_ComboInteractiveObject
                         if (TabletAnimation)
                             TabletAnimation.Play();
                         
-                        var bed = ((HH_Bed)currentPatient.currBed);
-                        bed.OnSRTablet();
+                        ((HH_Bed)currentPatient.currBed).OnSRTablet();
 
                         state = CabinetState.Free;
                     }
@@ -466,7 +464,6 @@ public class HH_Cabinet : HH_ComboInteractiveObject
                 currentPatient.shouldLoseHealth = true;
                 currentPatient.TeleportToVertex(AssociatedVertex);
 
-                startedCooldown = true;
                 state = CabinetState.Free;
                 DiagnosticAnimation.CrossFade(HH_Constants.AnimationDiagnosticWorkFinish);
 
