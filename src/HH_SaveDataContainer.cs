@@ -59,7 +59,7 @@ public class HH_SaveDataContainer
                 StreamWriter sw = new StreamWriter(fs);
                 for (int i = 0; i < s.Length; i++)
                 {
-                    sw.Write((char)s[i]);
+                    sw.Write(s[i]);
                 }
                 sw.Flush();
             }
@@ -211,12 +211,12 @@ public class HH_SaveDataContainer
     /// </summary>
     private static int GetComplexStringParity(string data, int startIndex = 0)
     {
-        const int NUM_OF_ZERONOSS = 3;
+        const int NUM_OF_CHECKSUMS = 3;
 
-        int[] parityArr = new int[NUM_OF_ZERONOSS];
-        int[] periodArr = new int[NUM_OF_ZERONOSS];
+        int[] parityArr = new int[NUM_OF_CHECKSUMS];
+        int[] periodArr = new int[NUM_OF_CHECKSUMS];
 
-        for (int i = 0; i < NUM_OF_ZERONOSS; i++)
+        for (int i = 0; i < NUM_OF_CHECKSUMS; i++)
         {
             parityArr[i] = 0;
             periodArr[i] = 0;
@@ -225,7 +225,7 @@ public class HH_SaveDataContainer
 
         for (int i = startIndex; i < data.Length; i++)
         {
-            for (int j = 0; j < NUM_OF_ZERONOSS; j++)
+            for (int j = 0; j < NUM_OF_CHECKSUMS; j++)
             {
                 periodArr[j] = (periodArr[j] + 1) % (1 + 2 * j);
                 if (periodArr[j] == 0)
@@ -233,7 +233,7 @@ public class HH_SaveDataContainer
             }
         }
 
-        for (int j = 0; j < NUM_OF_ZERONOSS; j++)
+        for (int j = 0; j < NUM_OF_CHECKSUMS; j++)
         {
             result |= (parityArr[j] % 2) << j;
         }
