@@ -10,17 +10,17 @@ public static class tk2dSpriteAnimationClipExtensions
 
 	public static tk2dSpriteAnimationClip Reverse(this tk2dSpriteAnimationClip clip)
 	{
-		tk2dSpriteAnimationClip tk2dSpriteAnimationClip = null;
-		if (!tk2dSpriteAnimationClipExtensions.reverseTable.TryGetValue(clip, out tk2dSpriteAnimationClip))
+		tk2dSpriteAnimationClip reversed;
+		if (!tk2dSpriteAnimationClipExtensions.reverseTable.TryGetValue(clip, out reversed))
 		{
-			tk2dSpriteAnimationClip = new tk2dSpriteAnimationClip();
-			tk2dSpriteAnimationClip.CopyFrom(clip);
-			Array.Reverse(tk2dSpriteAnimationClip.frames);
+			reversed = new tk2dSpriteAnimationClip();
+			reversed.CopyFrom(clip);
+			Array.Reverse(reversed.frames);
 			// Both directions are stored, so reversing the returned clip gives back the original
 			// instance instead of a new copy.
-			tk2dSpriteAnimationClipExtensions.reverseTable.Add(clip, tk2dSpriteAnimationClip);
-			tk2dSpriteAnimationClipExtensions.reverseTable.Add(tk2dSpriteAnimationClip, clip);
+			tk2dSpriteAnimationClipExtensions.reverseTable.Add(clip, reversed);
+			tk2dSpriteAnimationClipExtensions.reverseTable.Add(reversed, clip);
 		}
-		return tk2dSpriteAnimationClip;
+		return reversed;
 	}
 }
