@@ -45,7 +45,7 @@ public class HH_SaveController : MonoBehaviour
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
         }
-        else if (path.ToCharArray()[path.Length - 1] != separator)
+        else if (path[path.Length - 1] != separator)
             path += separator;
         
         if (!string.IsNullOrEmpty(HH_Constants.directoryName))
@@ -110,8 +110,7 @@ public class HH_SaveController : MonoBehaviour
     public string GetProfilePath(int profile)
     {
         LoadPath();
-        string pathToProfile = path + "profile" + profile + ".hh";
-        return pathToProfile;
+        return path + "profile" + profile + ".hh";
     }
 
     public void SetInt(string name, int value, ContainerType container = ContainerType.Profiles, int profile = 0)
