@@ -36,10 +36,10 @@ public class ZumaBall : MonoBehaviour {
         color = info;
 
         // Glows are always tinted but shown only in slow motion.
-        foreach (GameObject g in Glows)
+        foreach (GameObject glow in Glows)
         {
-            g.SetActive(isSlowMotion);
-            g.GetComponent<tk2dSprite>().color = info.color;
+            glow.SetActive(isSlowMotion);
+            glow.GetComponent<tk2dSprite>().color = info.color;
         }
 
 		ball0.spriteId = isSlowMotion ? info.slowMoBallSpriteId : info.ballSpriteId;
