@@ -315,18 +315,18 @@ public class HH_SaveDataContainer
 
         StreamReader sr = new StreamReader(stream);
 
-        string r = string.Empty;
+        string text = string.Empty;
         while (!sr.EndOfStream)
         {
-            r += sr.ReadLine();
+            text += sr.ReadLine();
         }
 
         string result = string.Empty;
-        for (int i = 0; i < r.Length; i++)
+        for (int i = 0; i < text.Length; i++)
         {
             // XOR with the same value is its own inverse, so one routine both scrambles and
             // restores.
-            result += (char)(r[i] ^ 129);
+            result += (char)(text[i] ^ 129);
         }
 
         return result;
