@@ -325,7 +325,7 @@ public class HH_Cabinet : HH_ComboInteractiveObject
             {
                 WorkAnimation.moveAnimations[0].waypoints[0].y = 
                     HH_Constants.HeightWeightStandMinY 
-                    + (HH_Constants.HeightWeightStandMaхY - HH_Constants.HeightWeightStandMinY) 
+                    + (HH_Constants.HeightWeightStandMaxY - HH_Constants.HeightWeightStandMinY) 
                     * currentPatient.height / 100;
             }
             // Below height 80 the child animation is used when it is assigned.

@@ -97,7 +97,7 @@ public static class HH_Constants {
 	public static readonly float healthBarDefaultY = 18.91f;
 
 	public static readonly float HeightWeightStandMinY = -5.27f;
-	public static readonly float HeightWeightStandMaхY = 12.4f;
+	public static readonly float HeightWeightStandMaxY = 12.4f;
 
 	public static readonly float HealPointsChangeRate = 60;
 
