@@ -1,9 +1,5 @@
 using UnityEngine;
 
-#region
-
-#endregion
-
 public class HH_ProfileCreateButton : MonoBehaviour
 {
     [SerializeField] private HH_UIToggleRadioButton easyModeToggle;

@@ -1,10 +1,6 @@
 using System.IO;
 using UnityEngine;
 
-#region
-
-#endregion
-
 /// <summary>
 /// Holds three profile containers plus the options and current-profile containers, and writes each
 /// to its own file in the save directory.

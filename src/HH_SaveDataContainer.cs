@@ -5,10 +5,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
-#region
-
-#endregion
-
 /// <summary>
 /// String, int and float tables serialized into one text with a leading parity digit, XOR-scrambled
 /// on disk, with a backup kept on each write.
