@@ -8,11 +8,11 @@ public class HH_UIInfoPopUp : HH_UIPopUpBase {
     private tk2dButton confirmButton;
 
     void Start () {
-        confirmButton.ButtonPressedEvent += new tk2dButton.ButtonHandlerDelegate(OnClick);
+        confirmButton.ButtonPressedEvent += OnClick;
 	}
 
     void OnDestroy() {
-        if (confirmButton) confirmButton.ButtonPressedEvent -= new tk2dButton.ButtonHandlerDelegate(OnClick);
+        if (confirmButton) confirmButton.ButtonPressedEvent -= OnClick;
     }
 
     public override void ShowButtons(bool show) {

@@ -10,14 +10,14 @@ public class HH_UIZumaTutorialPlayButton : MonoBehaviour {
         button = GetComponent<tk2dButton>();
         // The button component is optional; without it the script does nothing.
         if (button) {
-            button.ButtonPressedEvent += new tk2dButton.ButtonHandlerDelegate(OnClick);
+            button.ButtonPressedEvent += OnClick;
         }
 	
 	}
 
     void OnDestroy() {
         if (button) {
-            button.ButtonPressedEvent -= new tk2dButton.ButtonHandlerDelegate(OnClick);
+            button.ButtonPressedEvent -= OnClick;
         }
     }
 

@@ -20,7 +20,7 @@ public class HH_Wallpaper : MonoBehaviour {
         button = GetComponent<tk2dButton>();
 		wallpaperDirectory = GetWallpaperDirectory();
         if (button) {
-            button.ButtonPressedEvent += new tk2dButton.ButtonHandlerDelegate(OnClick);
+            button.ButtonPressedEvent += OnClick;
 		} else {
 			Debug.LogError("No button");
 		}
@@ -28,7 +28,7 @@ public class HH_Wallpaper : MonoBehaviour {
 
     void OnDestroy() {
         if (button) {
-            button.ButtonPressedEvent -= new tk2dButton.ButtonHandlerDelegate(OnClick);
+            button.ButtonPressedEvent -= OnClick;
         }
 		StopAllCoroutines();
     }
